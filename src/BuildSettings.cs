@@ -1,4 +1,3 @@
-using BelraLor;
 using UnityEngine;
 
 /// <summary>

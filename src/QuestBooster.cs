@@ -2,8 +2,6 @@ using
 UnityEngine;
 using UnityEngine.UI;
 using System;
-using AppodealAds.Unity.Api;
-using AppodealAds.Unity.Common;
 
 
 public class QuestBooster

@@ -3,8 +3,6 @@ UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System.Collections;
-using AppodealAds.Unity.Api;
-using AppodealAds.Unity.Common;
 
 
 public class QuestCoins

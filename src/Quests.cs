@@ -1,10 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using Facebook.Unity;
-using UnityEngine.Networking;
 using System.Collections.Generic;
-using BelraLor;
 
 /// <summary>
 /// Shows the "remove ads" quest button, highlights it during the special offer window and opens the

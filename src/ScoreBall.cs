@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Pooled ball that flies from a spot to the score label and pulses the score when it arrives.
