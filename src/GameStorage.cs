@@ -69,7 +69,7 @@ public class GameStorage
 	public bool reviewRequestShowed = false;
     public int noads_special_start_time = 0;
 
-    public DailyWordStorage dailyWord = null;
+    public DailyWordStorage dailyWord = new DailyWordStorage();
 
 	public static int getTimestamp(bool cachedDuringFrame = true)
 	{
