@@ -22,6 +22,7 @@ namespace Host {
 			Input.keysDown.Clear();
 			Application.Reset();
 			prefabs = null;
+			LeanTween.reset();
 		}
 
 		// Runs build with Awake deferred, then Awake for the components of every active object in creation order.
