@@ -68,7 +68,7 @@ public class QuestCoins
         GameState.instance.StartCoroutine(Routine());
 
         LeanTween.delayedCall(3f, () => {
-            LeanTween.scale(GameState.instance.uiQuestCoins.GetComponentsInChildren<RectTransform>()[1], Vector3.one * 1.2f, 0.2f).setEase(LeanTweenType.easeOutBack).setLoopPingPong(1);
+            LeanTween.scale(GameState.instance.uiQuestCoins.GetComponentsInChildren<RectTransform>(true)[1], Vector3.one * 1.2f, 0.2f).setEase(LeanTweenType.easeOutBack).setLoopPingPong(1);
         }).setRepeat(-1).setDelay(1f + Mathf.Floor(Time.time) - Time.time);
     }
 

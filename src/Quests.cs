@@ -114,7 +114,7 @@ public class QuestNoAds
             this.special = special;
             // Index 2 depends on the order of Image components in the prefab hierarchy; reordering
             // children changes which image is toggled.
-            GameState.instance.uiQuestNoAds.GetComponentsInChildren<Image>()[2].enabled = special;
+            GameState.instance.uiQuestNoAds.GetComponentsInChildren<Image>(true)[2].enabled = special;
             GameState.instance.uiQuestNoAds.GetComponent<Image>().color = color;
             GameState.instance.uiQuestNoAds.SetActive(show);
             // Boost layout is refreshed because the button's visibility changes.

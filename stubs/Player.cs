@@ -61,7 +61,11 @@ namespace Host {
 				else if (co.Ready()) co.Step();
 			}
 			Engine.coroutines.RemoveAll(co => co.done);
-			LeanTween.update();
+			try {
+				LeanTween.update();
+			} catch (Exception e) {
+				Debug.LogException(e);
+			}
 			foreach (Component c in Engine.components.ToArray())
 				if (c is Animator a && a.isActiveAndEnabled) a.Tick(Time.deltaTime);
 			Each("LateUpdate");
