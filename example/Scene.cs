@@ -129,9 +129,9 @@ public static class Scene {
 		// Canvas
 		GameObject uiRoot = New("UIRoot");
 		uiRoot.AddComponent<CanvasScaler>().referenceResolution = new Vector2(750f, 1334f);
-		Size(uiRoot, 750f, 1334f);
+		uiRoot.GetComponent<RectTransform>().sizeDelta = new Vector2(750f, 1334f);
 		GameObject uiSafe = New("UISafe", uiRoot);
-		Size(uiSafe, 750f, 1334f);
+		Anchor(uiSafe, Vector2.zero, Vector2.one, new Vector2(0.5f, 0.5f), Vector2.zero);
 
 		Img("UIFullscreenButton", uiSafe).gameObject.AddComponent<UIFullscreenButton>();
 
@@ -177,18 +177,23 @@ public static class Scene {
 		GameObject fade = Img("UIFade", uiSafe).gameObject;
 		fade.GetComponent<Image>().color = new Color(0f, 0f, 0f, 0f);
 
-		GameObject bottomPanel = New("UIBottomPanel", uiSafe, 0, -510);
-		GameObject bottomMessage = Label("UIBottomMessage", bottomPanel, 0, 200).gameObject;
+		// The bottom bar sits on the canvas bottom; its content grows to the right from the left edge.
+		GameObject bottomPanel = New("UIBottomPanel", uiSafe);
+		Vector2 bottom = new Vector2(0.5f, 0f);
+		Anchor(bottomPanel, bottom, bottom, bottom, new Vector2(750f, 310f));
+		GameObject bottomMessage = Label("UIBottomMessage", bottomPanel, 0, 340).gameObject;
 		GameObject ballScrollView = New("UIBallScrollView", bottomPanel);
+		Anchor(ballScrollView, Vector2.zero, Vector2.one, new Vector2(0.5f, 0.5f), Vector2.zero);
 		ScrollRect scrollRect = ballScrollView.AddComponent<ScrollRect>();
 		GameObject viewport = New("UIBallsViewport", ballScrollView);
-		Size(viewport, 750f, 310f);
+		Anchor(viewport, Vector2.zero, Vector2.one, new Vector2(0.5f, 0.5f), Vector2.zero);
 		scrollRect.viewport = viewport.GetComponent<RectTransform>();
-		GameObject ballsPanel = New("UIBallsPanel", viewport, -375, -155);
-		Size(ballsPanel, 750f, 310f);
+		GameObject ballsPanel = New("UIBallsPanel", viewport);
+		Anchor(ballsPanel, Vector2.zero, Vector2.up, Vector2.zero, new Vector2(750f, 0f));
 
 		// Two shortcuts of four images each (frame, icon button, lock, ads badge) and a text.
-		GameObject shortcuts = New("UIBoosterShortcuts", bottomPanel, -105, 110);
+		GameObject shortcuts = New("UIBoosterShortcuts", uiSafe);
+		Anchor(shortcuts, Vector2.zero, Vector2.zero, Vector2.zero, new Vector2(105f, 220f));
 		shortcuts.AddComponent<UiBoosterShortcuts>();
 		for (int i = 0; i < 2; i++) {
 			GameObject frame = Img("BoosterShortcut" + i + "Frame", shortcuts, 0, 110 * i).gameObject;
@@ -464,10 +469,13 @@ public static class Scene {
 		return New(name, prefabs);
 	}
 
-	static void Size(GameObject go, float width, float height) {
+	static void Anchor(GameObject go, Vector2 anchorMin, Vector2 anchorMax, Vector2 pivot, Vector2 sizeDelta) {
 		RectTransform rt = go.GetComponent<RectTransform>();
-		rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
-		rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, height);
+		rt.anchorMin = anchorMin;
+		rt.anchorMax = anchorMax;
+		rt.pivot = pivot;
+		rt.sizeDelta = sizeDelta;
+		rt.anchoredPosition = Vector2.zero;
 	}
 
 	static Text Label(string name, GameObject parent, float x = 0f, float y = 0f) {
