@@ -219,8 +219,7 @@ public static class Scene {
 		}
 
 		// Popups
-		// Active from the start: Show reads its buttons and texts before it activates itself.
-		GameObject gdpr = Popup("UIGDPRPopup", uiRoot, true);
+		GameObject gdpr = Popup("UIGDPRPopup", uiRoot, false);
 		UIGDPRPopup gdprPopup = gdpr.AddComponent<UIGDPRPopup>();
 		gdprPopup.checkedOn = Art();
 		gdprPopup.checkedOff = Art();

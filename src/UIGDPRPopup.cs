@@ -31,8 +31,8 @@ public class UIGDPRPopup : MonoBehaviour {
 		accepted = false;
 		
 		showed = true;
-		buttonAccept = GetComponentsInChildren<Button>()[1];
-		buttonOK = GetComponentsInChildren<Button>()[2];
+		buttonAccept = GetComponentsInChildren<Button>(true)[1];
+		buttonOK = GetComponentsInChildren<Button>(true)[2];
 
 		GameMessagesManager messagesManager = null;
 
@@ -50,7 +50,7 @@ public class UIGDPRPopup : MonoBehaviour {
 		}
 
 		if (messagesManager != null) {
-			Text[] texts = GetComponentsInChildren<Text>();
+			Text[] texts = GetComponentsInChildren<Text>(true);
 			texts[0].text = messagesManager.GetMessage("gdpr_popup_title");
 			texts[1].text = messagesManager.GetMessage("gdpr_popup_text_top");
 			texts[2].text = messagesManager.GetMessage("gdpr_popup_text_bottom");

@@ -145,8 +145,14 @@ namespace Host {
 			Input.current = new Touch[0];
 		}
 
+		// NAME alone is the first active object of that name; NAME N the Nth, in creation order (clones share a name).
 		static void Click(string name, StringBuilder output) {
-			GameObject g = GameObject.Find(name);
+			int n = 1, space = name.LastIndexOf(' ');
+			if (space > 0 && int.TryParse(name.Substring(space + 1), out n)) name = name.Substring(0, space);
+			else n = 1;
+			GameObject g = null;
+			foreach (GameObject o in Engine.objects)
+				if (o.name == name && o.activeInHierarchy && --n == 0) { g = o; break; }
 			if (g == null) { output.AppendLine("error: no active object " + name); return; }
 			try {
 				Button button = g.GetComponent<Button>();

@@ -43,6 +43,12 @@ namespace UnityEngine {
 		float startTime, clipTime;
 		int ticks, plays;
 
+		// Unity plays the default state whenever the object is enabled; here the controller's first clip is that state.
+		void OnEnable() {
+			if (runtimeAnimatorController != null && runtimeAnimatorController.animationClips.Length > 0)
+				Play(runtimeAnimatorController.animationClips[0].name);
+		}
+
 		public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
 		public void Play(string stateName, int layer) => Play(stateName, layer, float.NegativeInfinity);
 		public void Play(string stateName, int layer, float normalizedTime) {
