@@ -1,0 +1,27 @@
+using Xunit;
+
+public class StartTests
+{
+	[Fact]
+	public void FreshStartAsksConsentThenPlaysLevel1AndASavedStartGoesStraightOn()
+	{
+		Play.Fresh();
+		string screen = Play.Do("wait 2", "show");
+		Assert.Contains("GDPRTitle", screen);
+		Assert.DoesNotContain("Level 1", screen);
+		Assert.Contains("not interactable", Play.Do("click GDPROKButton"));
+
+		screen = Play.Do("click GDPRAcceptButton", "click GDPROKButton", "wait 2", "show");
+		Assert.DoesNotContain("GDPRTitle", screen);
+		Assert.Contains("UILevelText (0, 540): Level 1", screen);
+		Assert.Equal(2, Play.Game.spots.Count);
+		Assert.True(Play.Game.storage.GDPRconsent);
+
+		Play.Start();
+		screen = Play.Do("wait 2", "show");
+		Assert.DoesNotContain("GDPRTitle", screen);
+		Assert.Contains("Level 1", screen);
+		Assert.Contains(Play.log, line => line.Contains("Consent was given earlier"));
+		Play.NoExceptions();
+	}
+}
