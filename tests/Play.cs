@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using Host;
 using UnityEngine;
@@ -33,8 +34,17 @@ static class Play
 	{
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", folder);
 		Player.Reset();
+		// Fields that start at their default value have no initializer, so they are cleared first.
 		foreach (Type type in typeof(GameState).Assembly.GetTypes()) {
-			if (!type.ContainsGenericParameters && type.TypeInitializer != null) {
+			if (type.ContainsGenericParameters) {
+				continue;
+			}
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)) {
+				if (!field.IsLiteral && !field.IsInitOnly) {
+					field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+				}
+			}
+			if (type.TypeInitializer != null) {
 				type.TypeInitializer.Invoke(null, null);
 			}
 		}
