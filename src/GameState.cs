@@ -1899,7 +1899,7 @@ public class GameState : MonoBehaviour {
 		int dayPassed = System.DateTime.Now.Date.Subtract(dailyBonusUpdate).Days;
 
 		if (dayPassed > 0) {
-			if (storage.dailyBonusLastDay == 0) {
+			if (storage.dailyBonusLastDay == 0 || dayPassed > 1) {
 				int daysFromStart = System.DateTime.Now.Date.Subtract(dailyBonusStart).Days;
 				daysFromStart = Mathf.Clamp(daysFromStart, 1, 7);
 
@@ -1943,7 +1943,7 @@ public class GameState : MonoBehaviour {
 
 			if (scoreBoosterOfflineTime > 0) {
 				Debug.Log("Extra time for score bonus " + scoreBoosterOfflineTime);
-				offlineSeconds += scoreBoosterOfflineTime *
+				offlineSeconds += scoreBoosterOfflineTime * 60 *
 					(BoostManager.score.settings.value - 1);
 			}
 
