@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Collections;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using Host;
 using UnityEngine;
@@ -34,23 +36,43 @@ static class Play
 	{
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", folder);
 		Player.Reset();
-		// Fields that start at their default value have no initializer, so they are cleared first.
-		foreach (Type type in typeof(GameState).Assembly.GetTypes()) {
-			if (type.ContainsGenericParameters) {
-				continue;
-			}
-			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)) {
-				if (!field.IsLiteral && !field.IsInitOnly) {
-					field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
-				}
-			}
-			if (type.TypeInitializer != null) {
-				type.TypeInitializer.Invoke(null, null);
-			}
+		foreach (KeyValuePair<FieldInfo, object> initial in initialStatics) {
+			initial.Key.SetValue(null, Copy(initial.Value));
 		}
 		log.Clear();
 		Application.logMessageReceived += (message, stackTrace, type) => log.Add(type + ": " + message);
 		Player.Load(Scene.Build);
+	}
+
+	// The game's statics as the program starts with them, taken when the test assembly loads.
+	static readonly Dictionary<FieldInfo, object> initialStatics = new Dictionary<FieldInfo, object>();
+
+	[ModuleInitializer]
+	internal static void TakeInitialStatics()
+	{
+		foreach (Type type in typeof(GameState).Assembly.GetTypes()) {
+			if (type.ContainsGenericParameters) {
+				continue;
+			}
+			RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)) {
+				if (!field.IsLiteral && !field.IsInitOnly) {
+					initialStatics[field] = Copy(field.GetValue(null));
+				}
+			}
+		}
+	}
+
+	// Arrays and collections are copied, so that what a run changes in them is not kept.
+	static object Copy(object value)
+	{
+		if (value is Array array) {
+			return array.Clone();
+		}
+		if (value != null && value.GetType().IsGenericType && value is IEnumerable) {
+			return Activator.CreateInstance(value.GetType(), value);
+		}
+		return value;
 	}
 
 	public static string Do(params string[] commands)
