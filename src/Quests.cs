@@ -10,10 +10,10 @@ using System.Collections.Generic;
 public class QuestNoAds
 {
     /// <summary>
-    /// Starts opposite to the first computed state (hidden, not special) so the first UpdateStatus
-    /// that runs during a level always applies colour and visibility.
+    /// Starts as Init leaves the button (hidden, not special), so the first UpdateStatus that shows
+    /// it applies colour and visibility.
     /// </summary>
-    private bool special = false, showed = true;
+    private bool special = false, showed = false;
 
     public bool forceSpecialPopup;
 
