@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
-using System.Reflection.Emit;
 using System.Text;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -12,28 +10,9 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-public class ShopTests : IDisposable
+public class ShopTests
 {
-	// As a new process: Play.Start's reflection Invoke does not re-run type initializers, so each is called from IL.
-	static void ResetStatics()
-	{
-		Host.Player.Reset();
-		Type[] types = Array.FindAll(typeof(GameState).Assembly.GetTypes(), type => !type.ContainsGenericParameters);
-		foreach (Type type in types)
-			foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
-				if (!field.IsInitOnly && !field.IsLiteral) field.SetValue(null, null);
-		foreach (Type type in Array.FindAll(types, type => type.TypeInitializer != null)) {
-			DynamicMethod run = new DynamicMethod("cctor", null, Type.EmptyTypes, type.Module, true);
-			ILGenerator il = run.GetILGenerator();
-			il.Emit(OpCodes.Call, type.TypeInitializer);
-			il.Emit(OpCodes.Ret);
-			run.Invoke(null, null);
-		}
-	}
-
-	public ShopTests() { ResetStatics(); }
-	public void Dispose() { ResetStatics(); }
-	static void Restart() { ResetStatics(); Play.Start(); }
+	static void Restart() { Play.Start(); }
 	static void Logged(string text) { Assert.Contains(Play.log, line => line.Contains(text)); }
 	static int Now { get { return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds(); } }
 
@@ -87,7 +66,6 @@ public class ShopTests : IDisposable
 		Assert.False(Advertisement.Banner.isShowing);
 
 		// On a new device the store's receipt turns no-ads on again.
-		ResetStatics();
 		Play.Fresh();
 		StoreStandIn.Pay(Purchaser.productNoADS);
 		Play.Do("wait 1", "click GDPRAcceptButton", "click GDPROKButton", "wait 2");
