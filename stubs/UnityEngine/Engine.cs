@@ -41,7 +41,7 @@ namespace UnityEngine {
 		}
 
 		internal static object Send(Component c, string name, params object[] args) {
-			if (!(c is MonoBehaviour)) return null;
+			if (!(c is MonoBehaviour || c is Animator)) return null;
 			MethodInfo m = Method(c.GetType(), name, args.Length);
 			if (m == null) return null;
 			try {
