@@ -828,7 +828,7 @@ public class GameState : MonoBehaviour {
 						ShowStart(GetLevelTimeLimit(1));
 				} else {
 					uiLevelTimePopup.GetComponent<UILevelTimePopup>().
-						ShowStart(GetLevelTimeLimit(0));
+						ShowStart(GetLevelTimeLimit(1));
 				}
 
 				showTimeLevelPopupOnAppRun = false;
