@@ -1641,7 +1641,7 @@ public class GameState : MonoBehaviour {
 			
 
 			for (var i = 0; i < digits; i ++) {
-				if (digits > 3 && (digits - i) % 3 == 1) {
+				if (digits > 3 && i < digits - 1 && (digits - i) % 3 == 1) {
 					withDelimeter += s[i] + "\u2009";
 				}
 				else {

@@ -24,4 +24,14 @@ public class StartTests
 		Assert.Contains(Play.log, line => line.Contains("Consent was given earlier"));
 		Play.NoExceptions();
 	}
+
+	[Fact]
+	public void ScoreTextGroupsDigitsInThreesFromTheRight()
+	{
+		Play.FreshToLevel1();
+		GameState.AddScore(10000);
+		Assert.Contains("UIScoreText (0, 600): 10\u2009000\n", Play.Do("wait 1", "show").Replace("\r", ""));
+		GameState.AddScore(999990000);
+		Assert.Contains("UIScoreText (0, 600): 1B\n", Play.Do("wait 1", "show").Replace("\r", ""));
+	}
 }
