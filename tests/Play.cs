@@ -39,6 +39,8 @@ static class Play
 		foreach (KeyValuePair<FieldInfo, object> initial in initialStatics) {
 			initial.Key.SetValue(null, Copy(initial.Value));
 		}
+		// The same balls and spot places on every run.
+		UnityEngine.Random.InitState(7);
 		log.Clear();
 		Application.logMessageReceived += (message, stackTrace, type) => log.Add(type + ": " + message);
 		Player.Load(Scene.Build);
