@@ -12,8 +12,6 @@ using Object = UnityEngine.Object;
 
 namespace Host {
 	public static class Player {
-		static GameObject prefabs;
-
 		// Drops every object, puts the clock back to 0 and clears input.
 		public static void Reset() {
 			Engine.Reset();
@@ -21,7 +19,6 @@ namespace Host {
 			Input.current = new Touch[0];
 			Input.keysDown.Clear();
 			Application.Reset();
-			prefabs = null;
 			LeanTween.reset();
 		}
 
@@ -35,16 +32,6 @@ namespace Host {
 			}
 			foreach (Component c in Engine.components.ToArray())
 				if (!c.destroyed && c.gameObject.activeInHierarchy) Engine.Awake(c);
-		}
-
-		// Stand-in only: keeps a prefab under an inactive root, so it never runs and Instantiate gives an active clone.
-		public static GameObject Prefab(GameObject prefab) {
-			if (prefabs == null) {
-				prefabs = new GameObject("Prefabs");
-				prefabs.SetActive(false);
-			}
-			prefab.transform.SetParent(prefabs.transform, false);
-			return prefab;
 		}
 
 		public static void Frame() {
