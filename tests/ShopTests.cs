@@ -12,7 +12,6 @@ using Xunit;
 
 public class ShopTests
 {
-	static void Restart() { Play.Start(); }
 	static void Logged(string text) { Assert.Contains(Play.log, line => line.Contains(text)); }
 	static int Now { get { return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds(); } }
 
@@ -25,7 +24,7 @@ public class ShopTests
 			s.level_spots_v3 = new[] { new GameStorageSpot { ball = 1, spot = 1, score = 5, goal = 6 } };
 			if (change != null) change(s);
 		});
-		Restart();
+		Play.Start();
 		Play.Do("wait 2");
 	}
 
@@ -59,7 +58,7 @@ public class ShopTests
 		Assert.True(Play.Game.storage.noAdsEnabled);
 		Assert.False(Advertisement.Banner.isShowing);
 
-		Restart();
+		Play.Start();
 		screen = Play.Do("wait 3", "show");
 		Assert.DoesNotContain("NoAdsTitle", screen);
 		Assert.DoesNotContain("QuestNoAdsButtonText", screen);
@@ -105,7 +104,7 @@ public class ShopTests
 		Assert.Equal(new[] { "LightFeedback" }, TapticPlugin.calls);
 		Play.Do("click SettingsCloseButton");
 
-		Restart();
+		Play.Start();
 		screen = Play.Do("wait 2", "click SettingsButton", "show", "click SettingsSoundButton", "click SettingsVibroButton", "show");
 		Assert.Contains("Sound: off", screen);
 		Assert.Contains("Sound: on", screen);
@@ -166,7 +165,7 @@ public class ShopTests
 		Assert.Equal(1, start.level);
 		Assert.DoesNotContain(Play.log, line => line.Contains("Bad response"));
 
-		Restart();
+		Play.Start();
 		Assert.Contains("UILevelText (0, 540): Level 1", Play.Do("wait 2", "show"));
 		Logged("Bad response from analytics backend");
 		Play.NoExceptions();
