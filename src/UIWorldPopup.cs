@@ -42,8 +42,9 @@ public class UIWorldPopup : MonoBehaviour {
 		}
 		Close();
 
-		// The current world is kept as it is; another one starts from its saved state.
+		// The world being left saves its level; the other one starts from its saved state.
 		if (GameState.instance.world.id != world) {
+			GameState.instance.world.SaveLevel();
 			GameEvent.DefaultCommit("world_select", world.ToString());
 			GameState.instance.InitWorld(world);
 			GameWorldManager.UpdatePlayed(world);

@@ -101,6 +101,12 @@ public class BallTests
 		Play.Do("click WorldCloseButton", "click UIBallPanel(Clone) 4", "wait 1", "click UIBoosterBoostBorder", "click AchievementOKButton");
 		Assert.False(UIAchievementPopup.showed);
 		Assert.True(Play.Game.uiWorldNotification.activeSelf);
+		// A spot burst just before switching stays burst after coming back.
+		Spot spot = Play.Game.spots.Where(s => s.isActive() && !s.isAutoSpot).OrderBy(s => s.goal - s.score).First();
+		for (int i = 0; i < 40 && spot.isActive(); i++) {
+			Play.Do(FormattableString.Invariant($"hold {spot.transform.position.x} {spot.transform.position.y} 0.2"));
+		}
+		int spotsLeft = Play.Game.spots.Count(s => s.isActive());
 		BigInteger score1 = Play.Game.storage.scoreBI;
 		screen = Play.Do("click WorldButton", "wait 1", "show");
 		Assert.Equal("Planets\\nNew!", Texts(screen, "World2ButtonText")[0]);
@@ -121,6 +127,7 @@ public class BallTests
 		Assert.Equal("Level 2", Texts(screen, "UILevelText")[0]);
 		Assert.Equal("Red", Texts(screen, "UIBallLevel")[0]);
 		Assert.Equal(score1, Play.Game.storage.scoreBI);
+		Assert.Equal(spotsLeft, Play.Game.spots.Count(s => s.isActive()));
 		Play.Do("wait 2"); // the game saves a second after a change
 
 		Play.Start();
