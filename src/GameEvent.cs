@@ -133,6 +133,7 @@ public class GameEvent {
             if(www.text != "ok") {
                 Debug.Log("Bad response from analytics backend");
             }
+            www.Dispose();
         }
     }
 }

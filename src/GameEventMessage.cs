@@ -85,6 +85,7 @@ public class GameEventDebug {
             if(www.text != "ok") {
                 Debug.Log("Bad response from debug backend");
             }
+            www.Dispose();
         }
     }
 }

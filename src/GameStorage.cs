@@ -92,7 +92,7 @@ public class GameStorage
 	{
 		try
 		{
-			var streamReader = new StreamReader(GetFilePath());
+			using var streamReader = new StreamReader(GetFilePath());
 			var result = streamReader.ReadToEnd();
 			streamReader.Close();
 			// A missing or corrupt file falls back to a fresh default state.
@@ -231,7 +231,7 @@ public class GameStorage
 		Debug.Log("Saving settings to " + GetFilePath());
 		try
 		{
-			var streamWriter = new StreamWriter(GetFilePath());
+			using var streamWriter = new StreamWriter(GetFilePath());
 			// Overwrites the file in place; a failure is only logged.
 			streamWriter.Write(JsonUtility.ToJson(this));
 			streamWriter.Close();

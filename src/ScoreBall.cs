@@ -23,6 +23,8 @@ public class ScoreBall : MonoBehaviour
     public void Run(Vector3 pos, float size)
     {
         gameObject.SetActive(true);
+        orderSwitched = false;
+        GetComponent<SpriteRenderer>().sortingOrder = GameState.instance.scoreBallPrefab.GetComponent<SpriteRenderer>().sortingOrder;
 
         float per = Random.Range(0f, size / 2f);
         float angel = Random.Range(0f, 6.28f);
@@ -57,8 +59,8 @@ public class ScoreBall : MonoBehaviour
         Debug.DrawLine(transform.position, (Vector2)transform.position + force, Color.green);
 
         transform.Translate(force * Time.deltaTime * 15);
-        // Rendered above the other sprites once the ball crosses y 0; the switch happens only once
-        // per instance.
+        // Rendered above the other sprites once the ball crosses y 0; the switch happens once per
+        // run.
         if (!orderSwitched && transform.position.y > 0)
         {
             orderSwitched = true;
@@ -67,8 +69,8 @@ public class ScoreBall : MonoBehaviour
 
         if (transform.position.y > GameState.instance.scorePosition.y)
         {
-            // The object is returned to the pool before deactivation, and the flag is never reset,
-            // so reused balls keep order 300.
+            // The object is returned to the pool before deactivation; Run resets the flag and the
+            // order.
             GameState.instance.scoreBallsPool.FreeObject(this);
             gameObject.SetActive(false);
             // Static throttle shared by all balls: at most one score pulse every 0.1 s.

@@ -71,7 +71,7 @@ public class UILevelBonusPopup : MonoBehaviour {
 	// animation refs
 	public void ChestAnimationEnds() {
 		if (!GameState.instance.storage.noAdsEnabled) {
-			AdsManager.LoadReady(GameSettings.instance.ads_settings.level_bonusx2_ads, () => {
+			AdsManager.LoadReady(GameSettings.instance.ads_settings.offline_collectx2_ads, () => {
 				buttonCollect.GetComponent<Button>().interactable = true;
 				GetComponent<Animator>().Play("CollectShake");
 			});

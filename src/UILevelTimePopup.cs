@@ -72,7 +72,7 @@ public class UILevelTimePopup : MonoBehaviour {
 		float d = 2f;
 		// The fail prompt pulses after 2 s, at the same time the fail ad is requested.
 		LeanTween.textAlpha(textBottom.rectTransform, 1f, 0.7f).setDelay(d).setLoopPingPong().setEase(LeanTweenType.easeOutQuart);
-		LeanTween.delayedCall(d, () => {
+		LeanTween.delayedCall(textBottom.gameObject, d, () => {
 			AdsManager.Show(GameSettings.instance.ads_settings.level_fail, "level_fail", () => {});
 		});
 	}
