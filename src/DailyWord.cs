@@ -82,11 +82,11 @@ public class DailyWord {
 			// hits exactly 1, 10 or 50.
 			storage.completedWords ++;
 			if(storage.completedWords == 1) {
-				GameCenterManager.SaveAchievement ("ACHIEVEMENT_ID_DAILYWORD_1");
+				GameCenterManager.SaveAchievement (GameConstants.GAMECENTER_ACHIEVEMENT_WORD);
 			} else if(storage.completedWords == 10) {
-				GameCenterManager.SaveAchievement ("ACHIEVEMENT_ID_DAILYWORD_10");
+				GameCenterManager.SaveAchievement (GameConstants.GAMECENTER_ACHIEVEMENT_WORDS_10);
 			} else if(storage.completedWords == 50) {
-				GameCenterManager.SaveAchievement ("ACHIEVEMENT_ID_DAILYWORD_50");
+				GameCenterManager.SaveAchievement (GameConstants.GAMECENTER_ACHIEVEMENT_WORDS_50);
 			}
 		}
 	}

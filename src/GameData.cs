@@ -61,6 +61,7 @@ public class BallSettings
     BigInteger _CostLast;
     int _GoalLastLevel = -1;
     int _GoalLastBallLevel = -1;
+    BigInteger _GoalLastDailyBonus = 0;
     BigInteger _GoalLast;
     BigInteger _WaveMultiplierLast;
     int _WaveMultiplierLastHash = 0;
@@ -183,14 +184,16 @@ public class BallSettings
     {
         int ball_level = GameState.instance.world.BallLevel(id);
 
-        // The cache key is the world level plus this ball's level, and the daily bonus is not part
-        // of it.
-        if (_GoalLastLevel == GameState.instance.world.Level() && _GoalLastBallLevel == ball_level)
+        BigInteger dailyBonus = GameState.instance.storage.GetDailyBonusCoefficient(world);
+
+        // The cache key is the world level, this ball's level and the daily bonus.
+        if (_GoalLastLevel == GameState.instance.world.Level() && _GoalLastBallLevel == ball_level && _GoalLastDailyBonus == dailyBonus)
             return _GoalLast;
 
         _GoalLast = WaveMultiplier(ball_level) * bGoal;
         _GoalLastLevel = GameState.instance.world.Level();
         _GoalLastBallLevel = ball_level;
+        _GoalLastDailyBonus = dailyBonus;
         return _GoalLast;
     }
 

@@ -1118,11 +1118,11 @@ public class GameState : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// A positive goal_coefficient makes this return 0 in place of levelConfig.Goal().
+	/// A positive goal_coefficient makes this return CalcLevelGoal() in place of levelConfig.Goal().
 	/// </summary>
 	BigInteger GetLevelGoal () {
 		if (levelConfig.goal_coefficient > 0) {
-			return 0;
+			return CalcLevelGoal();
 		}
 		else {
 			return levelConfig.Goal();
@@ -1734,7 +1734,7 @@ public class GameState : MonoBehaviour {
 		}
 
 		foreach(UIBoosterPanelScript i in
-			uiBallPanelPrefab.GetComponentsInChildren<UIBoosterPanelScript>()) {
+			uiBottomBallsPanel.GetComponentsInChildren<UIBoosterPanelScript>()) {
 			i.Refresh();
 		}
 

@@ -43,9 +43,8 @@ public class Spot : MonoBehaviour {
 
 
         position = new Vector2(settings.x, settings.y);
-        // Both operands are ints, so this ratio is integer division; the branch then rescales x
-        // and shifts y down by 0.5 using the real aspect ratio.
-        if (Screen.width / Screen.height < 0.5622189f) {
+        // Screens narrower than the reference aspect ratio rescale x and shift y down by 0.5.
+        if (1.0f * Screen.width / Screen.height < 0.5622189f) {
             float k = 1.0f * Screen.width / Screen.height / 0.5622189f;
             position = new Vector2(settings.x * k, settings.y - 0.5f);
         }

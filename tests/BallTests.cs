@@ -116,7 +116,7 @@ public class BallTests
 		Assert.Equal("Mercury", Texts(screen, "UIBallLevel")[0]);
 		Assert.False(Play.Game.uiWorldNotification.activeSelf);
 		for (int i = 0; i < 10 && Play.Game.storage.scoreBI2 == 0; i++) {
-			Play.Do("hold -1.5 1 1");
+			Play.Do("hold -1.5 1.5 1");
 		}
 		Play.Do("click WorldButton");
 		BigInteger score2 = Play.Game.storage.scoreBI2;

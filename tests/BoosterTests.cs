@@ -7,7 +7,7 @@ public class BoosterTests
 
 	static int Logged(string part) { return Play.log.Count(line => line.Contains(part)); }
 
-	// A saved level of two spots at level 1's places: spot 1 (-1.5, 1) and spot 2 (1.5, 1).
+	// A saved level of two spots at level 1's places: spot 1 (-1.5, 1.5) and spot 2 (1.5, 1.5).
 	static void SavedLevel(GameStorage s, int level, int ball2, int goal) {
 		s.level = s.level_saved_id = level;
 		s.level_spots_v3 = new[] { new GameStorageSpot { ball = 1, spot = 1, score = 0, goal = goal },
@@ -38,7 +38,7 @@ public class BoosterTests
 		}
 		Assert.True(most > 17, "flood: up to 10 balls more than the 12 of a wave, " + most);
 		// Score x2: each red ball counts 2, so each spot (goal 3) bursts at 4.
-		Assert.Contains("UIScoreText (0, 600): 8", Play.Do("hold -1.5 1 3", "hold 1.5 1 3", "show"));
+		Assert.Contains("UIScoreText (0, 600): 8", Play.Do("hold -1.5 1.5 3", "hold 1.5 1.5 3", "show"));
 		Play.Do("wait 3", "click LevelBonusSkipButton");
 
 		// Saved: flood runs on, score is held; then rainbow and magnet start.
@@ -64,10 +64,16 @@ public class BoosterTests
 		}
 		Assert.True(farthest > 1.2f, "magnet: a ball pulled from beyond the normal 0.8, " + farthest);
 		Spot red = Play.Game.spots.First(s => s.ball.id == 1);
-		Play.Do("hold -1.5 1 0.5");
+		Play.Do("hold -1.5 1.5 0.5");
 		// Rainbow: the red spot pulls the orange balls too (all but one that may come in the last frame).
 		Ball[] orange = Play.Game.balls.Where(b => b.settings.id == 2).ToArray();
 		Assert.InRange(orange.Count(b => b.targetSpot == red), System.Math.Max(1, orange.Length - 1), orange.Length);
+
+		// A UI refresh shows the score booster free again at once.
+		Play.Game.storage.SetBoostEndAt(1, 1);
+		Play.Game.storage.SetBoostAvailableAt(1, 1);
+		Play.Game.DoUpdateUI();
+		Assert.Equal(1, Count(Play.Do("show"), ": Boost"));
 		Play.NoExceptions();
 	}
 
@@ -113,7 +119,7 @@ public class BoosterTests
 		Assert.Equal(1, Logged("Unity Ads: banner YOUR_ANDROID_BANNER_AD_UNIT shown"));
 		Assert.Contains("UIBottomMessage (0, -327)", Play.Do("show"));
 		Play.log.Clear();
-		Play.Do("hold -1.5 1 4", "hold 1.5 1 4", "wait 4", "click LevelBonusCollectButton", "click LevelBonusSkipButton");
+		Play.Do("hold -1.5 1.5 4", "hold 1.5 1.5 4", "wait 4", "click LevelBonusCollectButton", "click LevelBonusSkipButton");
 		Assert.Equal(2, Logged("skipping cause of isVideoLocked"));
 		Assert.Equal(1, Logged("Unity Ads: ad rewardedVideo Finished"));
 		Assert.Equal(0, Logged("Unity Ads: ad video"));
@@ -121,7 +127,7 @@ public class BoosterTests
 		Play.EditSave(s => SavedLevel(s, 6, 1, 3));
 		Play.Start();
 		Play.log.Clear();
-		Play.Do("wait 2", "click NoAdsCloseButton", "hold -1.5 1 4", "hold 1.5 1 4", "wait 4");
+		Play.Do("wait 2", "click NoAdsCloseButton", "hold -1.5 1.5 4", "hold 1.5 1.5 4", "wait 4");
 		Assert.Equal(1, Logged("AdsManager.Show video tag level_complete"));
 		Assert.Equal(1, Logged("Unity Ads: ad video Finished"));
 		Play.Do("click LevelBonusCollectButton", "click LevelBonusSkipButton");

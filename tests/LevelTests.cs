@@ -58,9 +58,11 @@ public class LevelTests
 		Play.FreshToLevel1();
 		string screen = Play.Do("show");
 		Assert.Contains("UILevelText (0, 540): Level 1", screen);
-		Assert.Contains("SpotFirstText (-1.5, 1): 3", screen);
-		Assert.Contains("SpotFirstText (1.5, 1): 3", screen);
+		Assert.Contains("SpotFirstText (-1.5, 1.5): 3", screen);
+		Assert.Contains("SpotFirstText (1.5, 1.5): 3", screen);
 
+		// Level 2 with a goal coefficient: a goal of 90 red (value 1) shared by 9 spots, each at the red maximum of 10.
+		Play.Game.world.GetLevel(2).goal_coefficient = 90;
 		FinishLevel1();
 		screen = Play.Do("show");
 		Assert.Contains("UIScoreText (0, 600): 6", screen);
@@ -71,6 +73,7 @@ public class LevelTests
 		screen = Play.Do("click LevelBonusSkipButton", "wait 2", "show");
 		Assert.Contains("UILevelText (0, 540): Level 2", screen);
 		Assert.Equal(9, Play.Game.spots.Count);
+		Assert.All(Play.Game.spots, s => Assert.True(s.goal == 10));
 
 		Play.Start();
 		screen = Play.Do("wait 2", "show");
@@ -159,7 +162,7 @@ public class LevelTests
 		foreach (GameStorageSpot s in saved.level_spots_v3) {
 			Spot spot = Play.Game.spots.Single(x => x.settings.id == s.spot);
 			Assert.True(spot.score == s.score && spot.goal == s.goal);
-			string at = FormattableString.Invariant($"({spot.settings.x:0.##}, {spot.settings.y - 0.5f:0.##})");
+			string at = FormattableString.Invariant($"({spot.settings.x:0.##}, {spot.settings.y:0.##})");
 			Assert.Contains("SpotFirstText " + at + ": " + (s.goal - s.score), screen);
 		}
 		Assert.Contains("UIScoreText (0, 600): " + saved.scoreBI, screen);

@@ -124,7 +124,7 @@ public class ReturnTests
 	{
 		Play.FreshToLevel1();
 		int steps = Play.Game.dailyWord.storage.stepIteraionsLeft;
-		Play.Do("hold -1.5 1 4", "hold 1.5 1 4", "wait 4", "click LevelBonusSkipButton");
+		Play.Do("hold -1.5 1.5 4", "hold 1.5 1.5 4", "wait 4", "click LevelBonusSkipButton");
 		Assert.Equal(2, Play.Game.world.Level());
 		Assert.Equal(steps, Play.Game.dailyWord.storage.stepIteraionsLeft);
 
@@ -139,9 +139,13 @@ public class ReturnTests
 		Assert.Equal("x2", Text(screen, "DailyWordRewardValue"));
 		Assert.Equal("Collect", Text(screen, "DailyWordOKButtonText"));
 		Assert.DoesNotContain("QuestWordButtonText", screen);
+		Assert.Contains(Play.log, line => line.EndsWith("submit achievement " + GameConstants.GAMECENTER_ACHIEVEMENT_WORD));
 		Assert.Equal("OK", Text(Play.Do("click DailyWordOKButton", "wait 2.5", "show"), "DailyWordOKButtonText"));
+		BigInteger goal = Play.Game.world.GetBall(1).Goal();
 		Play.Do("click DailyWordOKButton");
 		Assert.Equal("2", Play.Game.storage.dailyBonusSavedBI.ToString());
+		// New spots of the same level get goals of the doubled bonus.
+		Assert.True(Play.Game.world.GetBall(1).Goal() == goal * 2);
 
 		Play.Game.storage.dailyWord.day = "";
 		Play.Do("pause", "resume");

@@ -79,16 +79,16 @@ public class ShopTests
 		foreach (string button in new[] { "RateLaterButton", "RateButton" }) {
 			Play.Fresh();
 			StartAtLevel(2);
-			Assert.DoesNotContain("RateTitle", Play.Do("hold -1.5 1 3", "wait 1", "show"));
+			Assert.DoesNotContain("RateTitle", Play.Do("hold -1.5 1.5 3", "wait 1", "show"));
 			StartAtLevel(4);
-			Assert.Contains("RateTitle (0, 300): Enjoying the game?", Play.Do("hold -1.5 1 3", "wait 1", "show"));
+			Assert.Contains("RateTitle (0, 300): Enjoying the game?", Play.Do("hold -1.5 1.5 3", "wait 1", "show"));
 			Assert.DoesNotContain("RateTitle", Play.Do("click " + button, "show"));
 		}
 		Logged("OpenURL: no browser on this device, market://details?id=com.brararel.ballscontrol not opened");
 		Assert.True(Play.Game.storage.reviewRequestShowed);
 
 		StartAtLevel(5);
-		Assert.DoesNotContain("RateTitle", Play.Do("hold -1.5 1 3", "wait 1", "show"));
+		Assert.DoesNotContain("RateTitle", Play.Do("hold -1.5 1.5 3", "wait 1", "show"));
 		Play.NoExceptions();
 	}
 
@@ -123,7 +123,7 @@ public class ShopTests
 		Assert.Contains("GDPRTitle", screen);
 		Assert.False(Play.Game.storage.GDPRconsent);
 
-		screen = Play.Do("click GDPRAcceptButton", "click GDPROKButton", "wait 2", "hold -1.5 1 3", "show");
+		screen = Play.Do("click GDPRAcceptButton", "click GDPROKButton", "wait 2", "hold -1.5 1.5 3", "show");
 		Assert.DoesNotContain("GDPRTitle", screen);
 		Assert.DoesNotContain("UIScoreText (0, 600): 0\n", screen);
 		Assert.True(Play.Game.storage.GDPRconsent);
