@@ -237,14 +237,14 @@ public class GameState : MonoBehaviour {
 		// last burst has had time to play.
 		for (int i = 0; i < 40; i++) {
 			LeanTween.delayedCall(0.03f * i, () => {
-				GameObject o = instance.ballParticlesPool.GetObject();
-				if (o != null) {
-					o.SetActive(true);
-					o.transform.position = new Vector2(
+				GameObject particle = instance.ballParticlesPool.GetObject();
+				if (particle != null) {
+					particle.SetActive(true);
+					particle.transform.position = new Vector2(
 						Random.Range(-4f, 4f),
 						Random.Range(-6f, 6f)
 					);
-					ParticleSystem p = o.GetComponent<ParticleSystem>();
+					ParticleSystem p = particle.GetComponent<ParticleSystem>();
 					ParticleSystem.MainModule main = p.main;
 
 					Color c = world.GetBall(Random.Range(1, 10)).Color();
@@ -406,7 +406,7 @@ public class GameState : MonoBehaviour {
 
 	void Awake () {
 		instance = this;
-		Screen.sleepTimeout = (int) SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		QualitySettings.antiAliasing = 1;
 
 		Application.logMessageReceived += GameEventDebug.Handle;
@@ -463,9 +463,9 @@ public class GameState : MonoBehaviour {
 		// them.
 		scoreBallsPool = new ObjectPool<ScoreBall>(ScoreBall.NewScoreBall, 200);
 		ballParticlesPool = new ObjectPool<GameObject>(()=>{
-			GameObject obj = Instantiate(collisionParticle);
-			obj.SetActive(false);
-			return obj;
+			GameObject particle = Instantiate(collisionParticle);
+			particle.SetActive(false);
+			return particle;
 		}, 100);
 		ballsPool = new ObjectPool<Ball>(Ball.NewBall, 300);
 
@@ -505,10 +505,10 @@ public class GameState : MonoBehaviour {
 	}
 
 	public void UIInitBottomBar (bool reset) {
-		int mod = 0;
+		int panelIndex = 0;
 		var gap = 15f;
-		var itemHeight = 200f;
-		float itemWidth = 280f;
+		var itemWidth = 200f;
+		float itemHeight = 280f;
 
 		var panel = uiBottomBallsPanel;
 
@@ -535,7 +535,7 @@ public class GameState : MonoBehaviour {
 
 		// Инициализируем список отображаемых бустеров,
 		// и их порядок.
-		List<Booster> boosterPanels = new List<Booster>();
+		List<Booster> shownBoosters = new List<Booster>();
 
 		int maxBall = 0;
 		System.Array.ForEach(worldFirst.GetPrimaryBalls(),
@@ -549,30 +549,30 @@ public class GameState : MonoBehaviour {
 		// booster's ball sum. This holds even when another world is open.
 		for (int i = 1; i <= GameSettings.instance.boosts.Length; i++) {
 			if (maxBall >= GameSettings.instance.GetBoostBallsSum(i)) {
-				boosterPanels.Add(BoostManager.GetBoosterByID(i));
+				shownBoosters.Add(BoostManager.GetBoosterByID(i));
 			}
 		}
 
 		// Инициализируем панели бустеров.
 		BallSettings[] primaryBalls = world.GetPrimaryBalls();
 
-		// Content width is one gap plus gap + itemHeight per panel; itemHeight is the horizontal
-		// step here. For 5 panels: 15 + 215 * 5 = 1090.
-		int allItems = boosterPanels.Count + primaryBalls.Length;
+		// Content width is one gap plus gap + itemWidth per panel. For 5 panels:
+		// 15 + 215 * 5 = 1090.
+		int allItems = shownBoosters.Count + primaryBalls.Length;
 		float width = gap;
-		width += (gap + itemHeight) * allItems;
+		width += (gap + itemWidth) * allItems;
 
-		var scrollRect = panel.GetComponent<RectTransform>();
-		scrollRect.SetSizeWithCurrentAnchors(
+		var panelRect = panel.GetComponent<RectTransform>();
+		panelRect.SetSizeWithCurrentAnchors(
 			RectTransform.Axis.Horizontal,
 			width
 		);
 
-		if (boosterPanels.Count > 0) {
+		if (shownBoosters.Count > 0) {
 			// The booster part of the bar, as a fraction of the content width, for comparison with
 			// the normalised scroll position.
-			boosterShortcutsEndPos = (gap + itemHeight) * boosterPanels.Count / width;
-			boosterShortcutsStartPos = boosterShortcutsEndPos - itemHeight / width / 2;
+			boosterShortcutsEndPos = (gap + itemWidth) * shownBoosters.Count / width;
+			boosterShortcutsStartPos = boosterShortcutsEndPos - itemWidth / width / 2;
 		}
 		else {
 			// -1 marks that there are no booster panels.
@@ -580,7 +580,7 @@ public class GameState : MonoBehaviour {
 			boosterShortcutsEndPos = -1f;
 		}
 
-		foreach (Booster booster in boosterPanels) {
+		foreach (Booster booster in shownBoosters) {
 			UIBoosterPanelScript p = System.Array.Find(
 				panel.GetComponentsInChildren<UIBoosterPanelScript>(),
 				item => item.booster.settings.id == booster.settings.id
@@ -598,11 +598,11 @@ public class GameState : MonoBehaviour {
 			}
 
 			p.GetComponent<RectTransform>().localPosition = new Vector2(
-				gap + (gap + itemHeight) * mod + itemHeight / 2,
-				gap + itemWidth / 2
+				gap + (gap + itemWidth) * panelIndex + itemWidth / 2,
+				gap + itemHeight / 2
 			);
 
-			mod++;
+			panelIndex++;
 		}
 
 		foreach (BallSettings bs in primaryBalls) {
@@ -619,8 +619,8 @@ public class GameState : MonoBehaviour {
 
 
 				p.GetComponent<RectTransform>().localPosition = new Vector2(
-					gap + (gap + itemHeight) * mod + itemHeight / 2,
-					gap + itemWidth / 2
+					gap + (gap + itemWidth) * panelIndex + itemWidth / 2,
+					gap + itemHeight / 2
 				);
 
 				p.ball = bs.id;
@@ -629,11 +629,11 @@ public class GameState : MonoBehaviour {
 			}
 			else {
 				p.GetComponent<RectTransform>().localPosition = new Vector2(
-					gap + (gap + itemHeight) * mod + itemHeight / 2,
-					gap + itemWidth / 2
+					gap + (gap + itemWidth) * panelIndex + itemWidth / 2,
+					gap + itemHeight / 2
 				);
 			}
-			mod++;
+			panelIndex++;
 
 		}
 	}
@@ -663,12 +663,11 @@ public class GameState : MonoBehaviour {
 
 	public void PlaceRandomSpot () {
 		var pool = new List<int>(GetLevelColors());
-		var poolSize = pool.Count;
 
 		int autoSpotsCount = spots.FindAll(s => s.isAutoSpot).Count;
 		// Each color may hold an equal share of the nine places left after auto spots. For
 		// example, 3 auto spots and 3 queued colors give floor(6 / 3) = 2 spots per color.
-		int limit = Mathf.FloorToInt((9f - autoSpotsCount) / ballColorQueue.Count);
+		int limit = Mathf.FloorToInt(((float) GameConstants.spotCount - autoSpotsCount) / ballColorQueue.Count);
 
 		pool.RemoveAll(color => {
 			// Auto colors never get random spots; their spots come only from the auto spot setup
@@ -685,16 +684,16 @@ public class GameState : MonoBehaviour {
 	}
 
 	public void PlaceSpot (int ball) {
-		var memberCandidates = new List <SpotSettings>();
+		var freeCandidates = new List <SpotSettings>();
 		SpotSettings[] allCandidates = world.GetSpotPlaces();
 
 		// The last used place is skipped only while at least two free places remain, so a level
 		// with one free place can still fill it.
-		bool more_two = allCandidates.Length - spots.Count > 1;
+		bool twoOrMoreFree = allCandidates.Length - spots.Count > 1;
 		foreach (SpotSettings candidate in allCandidates) {
 			var intersect = false;
 
-			if (more_two && 
+			if (twoOrMoreFree && 
 				candidate.x == lastPlacedSpot.x &&
 				candidate.y == lastPlacedSpot.y) 
 			{
@@ -717,11 +716,11 @@ public class GameState : MonoBehaviour {
 				continue;
 			}
 
-			memberCandidates.Add (candidate);
+			freeCandidates.Add (candidate);
 		}
 
-		if (memberCandidates.Count > 0) {
-			SpotSettings selectedCandidate = memberCandidates[Random.Range(0, memberCandidates.Count)];
+		if (freeCandidates.Count > 0) {
+			SpotSettings selectedCandidate = freeCandidates[Random.Range(0, freeCandidates.Count)];
 			PlaceSpotWithConfig (ball, selectedCandidate);
 		}
 		else {
@@ -925,17 +924,17 @@ public class GameState : MonoBehaviour {
 				// The saved spot list is cloned before placing spots, because each placement calls
 				// SaveLevel.
 				var clonedStorage = (GameStorageSpot[]) storageSaved.Clone();
-				foreach (GameStorageSpot slevel in clonedStorage) {
-					SpotSettings origin = world.GetSpot(slevel.spot);
+				foreach (GameStorageSpot savedSpot in clonedStorage) {
+					SpotSettings origin = world.GetSpot(savedSpot.spot);
 
-					Spot sp = PlaceSpotWithConfig(slevel.ball, origin);
-					sp.score = slevel.score;
-					sp.reward = sp.goal = slevel.goal;
+					Spot sp = PlaceSpotWithConfig(savedSpot.ball, origin);
+					sp.score = savedSpot.score;
+					sp.reward = sp.goal = savedSpot.goal;
 
 					sp.UpdateText();
 				}
 			} else {
-				int autoSpotCountLeft = 0;
+				int autoSpotCount = 0;
 				var configAutoSpots = new List<SpotSettings>(
 					System.Array.FindAll(world.SpotSettings(), spot => {
 						return spot.is_auto_spot == 1;
@@ -945,20 +944,20 @@ public class GameState : MonoBehaviour {
 				// Ball ids are walked in three interleaved series (i, i + 3, i + 6, ...) from the
 				// highest down. Each series places at most one auto spot, so there are never more
 				// than three.
-				for (int i = 0; i < 3; i++) {
-					for (int bId = (maxBall / 3); bId >= 0; bId--) {
-						int ballID = bId * 3 + i;
+				for (int i = 0; i < GameConstants.colorGroup; i++) {
+					for (int bId = (maxBall / GameConstants.colorGroup); bId >= 0; bId--) {
+						int ballID = bId * GameConstants.colorGroup + i;
 						if (world.BallLevel(ballID) > 0 &&
 							world.BallAuto(ballID) && 
 							configAutoSpots.Count > 0)
 						{
 							int ix = Random.Range(0, configAutoSpots.Count);
-							Spot createdSpot = PlaceSpotWithConfig(
+							PlaceSpotWithConfig(
 								ballID,
 								configAutoSpots[ix]
 							);
 							configAutoSpots.RemoveAt(ix);
-							autoSpotCountLeft++;
+							autoSpotCount++;
 							break;
 						}
 					}
@@ -967,18 +966,18 @@ public class GameState : MonoBehaviour {
 				// A single auto spot is paired with a second one of the same ball. spots[0] is
 				// that auto spot, because spots was cleared above and nothing else has been placed
 				// yet.
-				if (autoSpotCountLeft == 1)
+				if (autoSpotCount == 1)
 				{
 					int ix = Random.Range(0, configAutoSpots.Count);
-					Spot createdSpot = PlaceSpotWithConfig(
+					PlaceSpotWithConfig(
 						spots[0].ball.id,
 						configAutoSpots[ix]
 					);
-					autoSpotCountLeft++;
+					autoSpotCount++;
 				}
 
 				// Create spots until it's 9 spots
-				for (int i = autoSpotCountLeft; i < 9 ; i++){
+				for (int i = autoSpotCount; i < GameConstants.spotCount ; i++){
 					TryToPlaceSpot();
 				}
 				
@@ -1016,7 +1015,7 @@ public class GameState : MonoBehaviour {
 							// balls_count_auto 4 and 2 auto spots: 60 * 2 / 3 / 2 * 2 = 40 balls.
 							int estimateBallCount = Mathf.FloorToInt(
 								levelConfig.time * 2f / 3f / oneBallTimeEstimate *
-									(instance.world.Settings().balls_count_auto / autoSpotCountLeft)
+									(instance.world.Settings().balls_count_auto / autoSpotCount)
 							);
 							BallSettings origin = spots[i].ball;
 							int ballLevel = world.BallLevel(origin.id);
@@ -1079,14 +1078,14 @@ public class GameState : MonoBehaviour {
 
 		if (world.isFirst() && storage.tutorial_upgrades && updatesWasAvaliable) {
 			LeanTween.delayedCall(1.1f, ()=>{
-				int spotCount = 0;
+				int totalBallLevel = 0;
 				foreach (BallSettings bs in world.GetPrimaryBalls()) {
-					spotCount += world.BallLevel(bs.id);
+					totalBallLevel += world.BallLevel(bs.id);
 				}
 
 				// The upgrade tutorial runs only while exactly one ball level exists in total. The
 				// storage flag below is cleared even if it does not run.
-				if(spotCount == 1){
+				if(totalBallLevel == 1){
 					GameEvent.DefaultCommit( "tutorial_upgrades_start", "" );
 					Messages.instance.RunUpgradeBallTutorial(1);
 				}
@@ -1204,7 +1203,7 @@ public class GameState : MonoBehaviour {
 
 	bool TryToPlaceSpot() {
 		// A level never holds more than 9 spots through random placement.
-		if (9 > spots.Count) {
+		if (GameConstants.spotCount > spots.Count) {
 			PlaceRandomSpot();
 			return true;
 		}
@@ -1437,8 +1436,6 @@ public class GameState : MonoBehaviour {
 			if (skipTimerUntil < Time.time) {
 				levelTimeLimit -= Time.deltaTime;
 
-				float viewTimeLimit = Mathf.Round(levelTimeLimit*10f)/10f;
-
 				uiTimerPanel.GetComponentInChildren<Image>().fillAmount =
 					levelTimeLimit / GetLevelTimeLimit();
 			}
@@ -1465,7 +1462,7 @@ public class GameState : MonoBehaviour {
 
 		float autoAttractDist = 0f;
 		if (BoostManager.IsMagneto) {
-			autoAttractDist = 1f * BoostManager.magneto.value / 2f;
+			autoAttractDist = BoostManager.magneto.value / 2f;
 		}
 
 		for (int i = 0; i < balls.Count; i++) {
@@ -1879,19 +1876,19 @@ public class GameState : MonoBehaviour {
 			// hours after the last claim.
 			dailyBonusUpdate = System.DateTime.ParseExact(
 				storage.dailyBonusUpdate,
-				"yyyy-MM-dd HH:mm:ss",
+				GameConstants.timeFormat,
 				null
 			).Date; // Zerotime
 			dailyBonusStart = System.DateTime.ParseExact(
 				storage.dailyBonusStart,
-				"yyyy-MM-dd HH:mm:ss",
+				GameConstants.timeFormat,
 				null
 			).Date; // Zerotime
 		}
 		catch {
 			// Unparseable dates restart both dates at now, and no bonus is shown this time.
 			storage.dailyBonusStart = storage.dailyBonusUpdate =
-				System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+				System.DateTime.Now.ToString(GameConstants.timeFormat);
 			storage.Save();
 			return;
 		}
@@ -1999,12 +1996,12 @@ public class GameState : MonoBehaviour {
 
 	public void UpdateNoAdsState() {
 		if (instance.storage.noAdsEnabled || ! BuildSettings.instance.adsEnabled) {
+			// Without the banner, the bottom panel is moved down by 110 units. Ball clipping is
+			// then updated to match.
 			AdsManager.HideBanner();
 			uiBottomPanel.GetComponent<RectTransform>().anchoredPosition =
 				new Vector2(0, -110);
 		} else {
-			// Without the banner, the bottom panel is moved down by 110 units. Ball clipping is
-			// then updated to match.
 			uiBottomPanel.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 0);
 			AdsManager.ShowBanner();
 		}
