@@ -207,14 +207,14 @@ public class AdsManager {
             return;
         }    
 
-        bool ignore_video = false;
+        bool ignoreSkipPeriod = false;
         // Level-complete interstitials can bypass the cooldowns when the setting equals 1, but the
         // level lock above still applies.
         if (tag == TAG_LEVEL_COMPLETE && GameSettings.instance.ads_settings.level_complete_ignore_video_skip == 1) {
-            ignore_video = true;
+            ignoreSkipPeriod = true;
         }
 
-        if (!ignore_video && !isVideoSkipPeriodPassed()) {
+        if (!ignoreSkipPeriod && !isVideoSkipPeriodPassed()) {
             onComplete();
             Debug.Log("AdsManager.ShowVideo skipping cause of isVideoSkipPeriodPassed");
             

@@ -166,11 +166,11 @@ public class BallSettings
         if (_CostLastLevel == level) return _CostLast;
         // The coefficient is held as an integer in tenths, so precision is one decimal; e.g. 1.15
         // rounds to 12 (1.2).
-        int c = Mathf.RoundToInt(cost_coefficient * 10);
-        BigInteger c2 = BigInteger.Pow(c, level - 1);
-        // Cost = base * (c/10)^(level-1) in integer math; base 100, coefficient 1.5, level 3 gives
-        // 100*225/100 = 225.
-        _CostLast = bCost * c2 / BigInteger.Pow(10, level - 1);
+        int coefficientTenths = Mathf.RoundToInt(cost_coefficient * 10);
+        BigInteger coefficientPower = BigInteger.Pow(coefficientTenths, level - 1);
+        // Cost = base * (coefficientTenths/10)^(level-1) in integer math; base 100, coefficient 1.5,
+        // level 3 gives 100*225/100 = 225.
+        _CostLast = bCost * coefficientPower / BigInteger.Pow(10, level - 1);
         _CostLastLevel = level;
         return _CostLast;
     }
@@ -213,22 +213,22 @@ public class BallSettings
 
         // Packs both levels into one key; it collides if level reaches 1000 and overflows int when
         // game_level passes about 2147.
-        int c = level * 1000 + game_level * 1000 * 1000;
+        int cacheKey = level * 1000 + game_level * 1000 * 1000;
 
-        if (c != _WaveMultiplierLastHash || dailyBonus != _WaveMultiplierLastDailyBonus)
+        if (cacheKey != _WaveMultiplierLastHash || dailyBonus != _WaveMultiplierLastDailyBonus)
         {
-            _WaveMultiplierLastHash = c;
+            _WaveMultiplierLastHash = cacheKey;
             _WaveMultiplierLastDailyBonus = dailyBonus;
             // Integer division: the step multiplier rises once every level_step levels; a
             // level_step of 0 throws.
-            int g = level / level_step;
-            BigInteger c2 = BigInteger.Pow(Mathf.RoundToInt(level_step_coefficient * 10), g);
+            int steps = level / level_step;
+            BigInteger stepMultiplier = BigInteger.Pow(Mathf.RoundToInt(level_step_coefficient * 10), steps);
 
-            BigInteger _bLevel = new BigInteger(level - 1);
+            BigInteger levelIndex = new BigInteger(level - 1);
 
-            // e.g. start 10, increment 2, level 5, step 5, coefficient 2.0: g 1, bonus 1 gives
+            // e.g. start 10, increment 2, level 5, step 5, coefficient 2.0: steps 1, bonus 1 gives
             // 1*(10+8)*20/10 = 36.
-            _WaveMultiplierLast = dailyBonus * (bWaveMultiplierStart + bWaveMultiplierIncrement * _bLevel) * c2 / BigInteger.Pow(10, g);
+            _WaveMultiplierLast = dailyBonus * (bWaveMultiplierStart + bWaveMultiplierIncrement * levelIndex) * stepMultiplier / BigInteger.Pow(10, steps);
         }
 
         return _WaveMultiplierLast;

@@ -39,7 +39,7 @@ public class GameEvent {
         id = _id++;
         eventName = name;
 
-        client_time = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+        client_time = System.DateTime.Now.ToString(GameConstants.timeFormat);
         device_id = _deviceId;
         advertising_id = _advertisingId;
 

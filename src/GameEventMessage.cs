@@ -26,7 +26,7 @@ public class GameEventDebug {
     public GameEventDebug(string logString, string stackTrace, LogType type) {
         id = _id++;
 
-        client_time = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+        client_time = System.DateTime.Now.ToString(GameConstants.timeFormat);
         device_id = SystemInfo.deviceUniqueIdentifier;
         device_os = SystemInfo.operatingSystem;
         device_name = SystemInfo.deviceModel;
@@ -45,8 +45,7 @@ public class GameEventDebug {
     /// Takes the same arguments as a Unity log callback and queues every message it gets.
     /// </summary>
     public static void Handle(string logString, string stackTrace, LogType type) {
-        var myEvent = new GameEventDebug(logString, stackTrace, type);
-        myEvent.Commit();
+        new GameEventDebug(logString, stackTrace, type).Commit();
     }
 
     public void Commit() {

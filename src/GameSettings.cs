@@ -50,8 +50,8 @@ public class GameSettings {
         return bonus.coefficient;
     }
 
-    public GameDailyWords GetDailyWord(string day) {
-        return Array.Find(dailywords, item => item.code == day);
+    public GameDailyWords GetDailyWord(string code) {
+        return Array.Find(dailywords, item => item.code == code);
     }
 
     public string GetMessage(string code) {
@@ -94,8 +94,7 @@ public class GameSettings {
     }
 
     public BallSettings GetBall(BallSettings[] balls, int ball, int level) {
-        int len = balls.Length;
-        for (int i = 0; i < len; i++) {
+        for (int i = 0; i < balls.Length; i++) {
             if (balls[i].id == ball) {
                 return balls[i];
             }

@@ -58,7 +58,7 @@ public class GameStorage
 	public bool vibroEnabled = false;
 	public bool noAdsEnabled = false;
 
-    public int level_last_spots_count = 9;
+    public int level_last_spots_count = GameConstants.spotCount;
 	public bool soundEnabled = true;
 
 	public bool notificationWaitStart = true;
@@ -93,14 +93,14 @@ public class GameStorage
 		try
 		{
 			using var streamReader = new StreamReader(GetFilePath());
-			var result = streamReader.ReadToEnd();
+			var json = streamReader.ReadToEnd();
 			streamReader.Close();
 			// A missing or corrupt file falls back to a fresh default state.
-			var obj = JsonUtility.FromJson<GameStorage>(result);
-			if (obj != null)
+			var storage = JsonUtility.FromJson<GameStorage>(json);
+			if (storage != null)
 			{
-				obj.Migrate();
-				return obj;
+				storage.Migrate();
+				return storage;
 			}
 		}
 		catch (System.Exception e)

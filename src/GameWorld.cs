@@ -64,7 +64,7 @@ public class GameWorld : IGameWorld
         {
             GameState.instance.background.GetComponent<SpriteRenderer>().sprite = GameWorldObjects.instance.firstBackground;
             GameState.instance.background.GetComponent<SpriteRenderer>().color = GameConstants.backgroundColor;
-            GameState.instance.background.transform.localScale = new Vector2((float)24, (float)32);
+            GameState.instance.background.transform.localScale = new Vector2(24f, 32f);
         }
         else
         {
@@ -72,19 +72,19 @@ public class GameWorld : IGameWorld
             {
                 GameState.instance.background.GetComponent<SpriteRenderer>().sprite = GameWorldObjects.instance.firstBackground;
                 GameState.instance.background.GetComponent<SpriteRenderer>().color = GameConstants.backgroundColor;
-                GameState.instance.background.transform.localScale = new Vector2((float)24, (float)32);
+                GameState.instance.background.transform.localScale = new Vector2(24f, 32f);
             }
             else if (isPlanets())
             {
                 GameState.instance.background.GetComponent<SpriteRenderer>().sprite = GameWorldObjects.instance.planetsBackground;
                 GameState.instance.background.GetComponent<SpriteRenderer>().color = Color.white;
-                GameState.instance.background.transform.localScale = new Vector2((float)1, (float)1);
+                GameState.instance.background.transform.localScale = new Vector2(1f, 1f);
             }
             else if (isSports())
             {
                 GameState.instance.background.GetComponent<SpriteRenderer>().sprite = GameWorldObjects.instance.sportBackground;
                 GameState.instance.background.GetComponent<SpriteRenderer>().color = Color.white;
-                GameState.instance.background.transform.localScale = new Vector2((float)1, (float)1);
+                GameState.instance.background.transform.localScale = new Vector2(1f, 1f);
             }
         }
 
@@ -261,9 +261,8 @@ public class GameWorld : IGameWorld
     /// <summary>
     /// Rebuilds ball_auto from the stored ball levels, walking from the last ball down to ball 1. A
     /// ball can be automated only when the next higher ball has been bought (level above 0).
-    /// Example with 3 balls at levels 2, 1, 0: ball 3 is not eligible, ball 2 is eligible or auto
-    /// because ball 3 is 0... no, ball 2 is not eligible since ball 3 has level 0, and ball 1 is
-    /// checked against its auto_level because ball 2 has level 1.
+    /// Example with 3 balls at levels 2, 1, 0: ball 3 is not eligible, ball 2 is not eligible since
+    /// ball 3 has level 0, and ball 1 is checked against its auto_level because ball 2 has level 1.
     /// </summary>
     private void BallAutoUpdate()
     {

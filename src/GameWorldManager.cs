@@ -28,26 +28,26 @@ public class GameWorldManager
     /// </summary>
     public static void UpdateUnlocked(bool initRun=false)
     {
-        GameWorld gameWorldFirst = new GameWorld(1);
+        GameWorld gameWorldFirst = new GameWorld(WORLD_FIRST);
 
-        bool newPlanets = gameWorldFirst.BallLevel(gameWorldFirst.Settings().world2_unlock_ball) > 0;
+        bool planetsUnlocked = gameWorldFirst.BallLevel(gameWorldFirst.Settings().world2_unlock_ball) > 0;
 
-        GameWorld gameWorldPlanets = new GameWorld(2);
+        GameWorld gameWorldPlanets = new GameWorld(WORLD_PLANETS);
 
-        bool newSports = gameWorldPlanets.BallLevel(gameWorldPlanets.Settings().world3_unlock_ball) > 0;
+        bool sportsUnlocked = gameWorldPlanets.BallLevel(gameWorldPlanets.Settings().world3_unlock_ball) > 0;
 
         if (!initRun)
         {
             // A change in either direction shows the message.
-            if (isUnlocked[WORLD_PLANETS] != newPlanets || isUnlocked[WORLD_SPORTS] != newSports)
+            if (isUnlocked[WORLD_PLANETS] != planetsUnlocked || isUnlocked[WORLD_SPORTS] != sportsUnlocked)
             { // state changed
               // new world is unlocked
                 Messages.instance.AddColoredMessage(GameSettings.instance.GetMessage("world_unlocked"), "ffffff");
             }
         }
             
-        isUnlocked[WORLD_PLANETS] = newPlanets;
-        isUnlocked[WORLD_SPORTS] = newSports;
+        isUnlocked[WORLD_PLANETS] = planetsUnlocked;
+        isUnlocked[WORLD_SPORTS] = sportsUnlocked;
 
         UpdateUI();
     }
