@@ -61,20 +61,20 @@ public class DailyWord {
 		storage.stepIteraionsLeft = UnityEngine.Random.Range(spots_min, spots_max + 1);
 
 		// Pick rand letter
-		List<int> intersected = new List<int>();
+		List<int> closedLetters = new List<int>();
 		for(int i=0; i<storage.letters.Length; i++) {
 			if(storage.letters[i] == STATUS_CLOSED) {
-				intersected.Add(i);
+				closedLetters.Add(i);
 			}
 		}
 
 		// Check if storage completed
-		storage.wordCompleted = intersected.Count == 0;
+		storage.wordCompleted = closedLetters.Count == 0;
 
 		if(!storage.wordCompleted) {
 			// The letter to reveal is chosen now and stored, so the same letter opens even if the
 			// game restarts mid-count.
-			storage.stepLetter = intersected[UnityEngine.Random.Range(0, intersected.Count)];
+			storage.stepLetter = closedLetters[UnityEngine.Random.Range(0, closedLetters.Count)];
 		} else {
 			GameEvent.DefaultCommit("dailyword_complete");
 

@@ -104,9 +104,9 @@ public class Messages : MonoBehaviour {
 
             GameState.instance.uiTutorialUpgrade.GetComponentInChildren<Text>().text = GameSettings.instance.GetMessage("tutorial_upgrade_ball_step2");
 
-            UIBallPanelScript obj = GameState.instance.uiBallScrollView.GetComponentsInChildren<UIBallPanelScript>()[0];
-            fingerPosition = obj.GetComponent<RectTransform>().position;
-            fingerAnimAction = obj.ClickAnimation;
+            UIBallPanelScript ballPanel = GameState.instance.uiBallScrollView.GetComponentsInChildren<UIBallPanelScript>()[0];
+            fingerPosition = ballPanel.GetComponent<RectTransform>().position;
+            fingerAnimAction = ballPanel.ClickAnimation;
 
         } else if (type == 2) {
 
@@ -114,18 +114,18 @@ public class Messages : MonoBehaviour {
 
             GameState.instance.uiTutorialUpgrade.GetComponentInChildren<Text>().text = GameSettings.instance.GetMessage("tutorial_unlock_ball_step2");
 
-            UIBallPanelScript obj = GameState.instance.uiBallScrollView.GetComponentsInChildren<UIBallPanelScript>()[1];
-            fingerPosition = obj.GetComponent<RectTransform>().position;
-            fingerAnimAction = obj.ClickAnimation;
+            UIBallPanelScript ballPanel = GameState.instance.uiBallScrollView.GetComponentsInChildren<UIBallPanelScript>()[1];
+            fingerPosition = ballPanel.GetComponent<RectTransform>().position;
+            fingerAnimAction = ballPanel.ClickAnimation;
 
         } else if (type == 3) {
             
             GameState.instance.uiTutorialUpgrade.GetComponentInChildren<Text>().text = GameSettings.instance.GetMessage("tutorial_run_booster2");
 
-            UIBoosterPanelScript obj = GameState.instance.uiBallScrollView.GetComponentsInChildren<UIBoosterPanelScript>()[0];
-            obj.firstRun = true;
-            fingerPosition = obj.GetComponent<RectTransform>().position;
-            fingerAnimAction = obj.ClickAnimation;
+            UIBoosterPanelScript boosterPanel = GameState.instance.uiBallScrollView.GetComponentsInChildren<UIBoosterPanelScript>()[0];
+            boosterPanel.firstRun = true;
+            fingerPosition = boosterPanel.GetComponent<RectTransform>().position;
+            fingerAnimAction = boosterPanel.ClickAnimation;
 
         }
 
@@ -255,8 +255,8 @@ public class Messages : MonoBehaviour {
         }
     }
 
-    public void BallUpgradeMessage(Action onTabOpen) {
-        ballUpgradeAction = onTabOpen;
+    public void BallUpgradeMessage(Action onBallUpgrade) {
+        ballUpgradeAction = onBallUpgrade;
         ballUpgradeActive = Time.time;
     }
     public void OnBallUpgrade() {
@@ -267,8 +267,8 @@ public class Messages : MonoBehaviour {
     }
 
     event Action boostAction;
-    public void BoostMessage(Action onTabOpen) {
-        boostAction += onTabOpen;
+    public void BoostMessage(Action onBoost) {
+        boostAction += onBoost;
     }
     public void OnBoost() {
         if (boostAction != null) {

@@ -45,9 +45,9 @@ public class NotificationManager
     {
         // Midnight today; adding one day and the configured hour gives tomorrow at that hour, e.g.
         // hour 9 at 22:00 gives a delay of 11 hours.
-        DateTime now = DateTime.Now.Date;
-        DateTime startOfTomorrow = now.AddDays(1).AddHours(GameState.instance.world.Settings().notification_daily_bonus_hour);
-        TimeSpan fireTime = startOfTomorrow.Subtract(DateTime.Now);
+        DateTime today = DateTime.Now.Date;
+        DateTime tomorrowAtBonusHour = today.AddDays(1).AddHours(GameState.instance.world.Settings().notification_daily_bonus_hour);
+        TimeSpan fireTime = tomorrowAtBonusHour.Subtract(DateTime.Now);
 
         // Cancelled first so only one daily reminder is pending.
         Assets.SimpleAndroidNotifications.NotificationManager.Cancel(NOTIFICATION_TYPE_DAILYBONUS);

@@ -14,7 +14,7 @@ public class QuestBooster
     Text uiText;
     Image uiImage;
 
-    public bool _requiresСompletion = false;
+    public bool _requiresCompletion = false;
     int notificationTween;
 
     public QuestBooster()
@@ -49,7 +49,7 @@ public class QuestBooster
             ;
     }
 
-    public void UpdateStatus(bool requiresСompletion = false) {
+    public void UpdateStatus(bool requiresCompletion = false) {
 
         currentBooster = null;
 
@@ -62,7 +62,7 @@ public class QuestBooster
         });
 
         if (GameSettings.instance.settings[0].booster_scheme == 2) {
-            if (requiresСompletion && GameSettings.instance.boosts.Length > 0 && GameSettings.instance.boosts[0].balls == currentBall) {
+            if (requiresCompletion && GameSettings.instance.boosts.Length > 0 && GameSettings.instance.boosts[0].balls == currentBall) {
                 RunBooster2Tutorial();
             }
             UpdateDisplay();
@@ -72,9 +72,9 @@ public class QuestBooster
         int minBall = 0, maxBall = 0;
         for (int i=1; i<=GameSettings.instance.boosts.Length; i++) {
             int ballsSum = GameSettings.instance.GetBoostBallsSum(i);
-            if ( (requiresСompletion == true  && currentBall <= ballsSum) 
+            if ( (requiresCompletion == true  && currentBall <= ballsSum) 
                          ||
-                  (requiresСompletion == false && currentBall < ballsSum) ) {
+                  (requiresCompletion == false && currentBall < ballsSum) ) {
 
                 currentBooster = BoostManager.GetBoosterByID(i);
 
@@ -93,7 +93,7 @@ public class QuestBooster
         UpdateDisplay();
 
         // Potential lvl 3 achievement
-        if (requiresСompletion && currentBall == maxBall) {
+        if (requiresCompletion && currentBall == maxBall) {
             GameState.instance.uiAchievementPopup.GetComponent<UIAchievementPopup>().Show(true);
         }
     }

@@ -169,7 +169,7 @@ public class QuestWord
         uiImage.GetComponent<RectTransform>().localScale = Vector3.one;
     }
 
-    public void UpdateStatus(bool requiresСompletion = false)
+    public void UpdateStatus(bool requiresCompletion = false)
     {
         progressTotal = GameState.instance.dailyWord.TotalLetters();
         progressValue = GameState.instance.dailyWord.OpenLetters();
@@ -178,7 +178,7 @@ public class QuestWord
 
         // The completion popup opens only when the caller asks for it, so plain refreshes of a
         // finished word stay silent.
-        if (requiresСompletion && progressValue == progressTotal)
+        if (requiresCompletion && progressValue == progressTotal)
         {
             GameState.instance.uiDailyWordPopup.GetComponent<UIDailyWordPopup>().Show(true);
         }

@@ -6,7 +6,7 @@ using UnityEngine;
 public class ScoreBall : MonoBehaviour
 {
     Vector2 force;
-    float delay;
+    float startTime;
     bool orderSwitched;
 
     public static ScoreBall NewScoreBall()
@@ -26,11 +26,11 @@ public class ScoreBall : MonoBehaviour
         orderSwitched = false;
         GetComponent<SpriteRenderer>().sortingOrder = GameState.instance.scoreBallPrefab.GetComponent<SpriteRenderer>().sortingOrder;
 
-        float per = Random.Range(0f, size / 2f);
-        float angel = Random.Range(0f, 6.28f);
+        float offsetRadius = Random.Range(0f, size / 2f);
+        float angle = Random.Range(0f, 6.28f);
 
-        transform.position = pos + new Vector3(per * Mathf.Sin(angel), per * Mathf.Cos(angel), 0);
-        delay = Time.time + Random.Range(0f, 0.5f);
+        transform.position = pos + new Vector3(offsetRadius * Mathf.Sin(angle), offsetRadius * Mathf.Cos(angle), 0);
+        startTime = Time.time + Random.Range(0f, 0.5f);
 
         force = Quaternion.Euler(0, 0, Random.Range(-60f, 60f)) * (GameState.instance.scorePosition - (Vector2)transform.position).normalized;
     }
@@ -48,7 +48,7 @@ public class ScoreBall : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (delay > Time.time) return;
+        if (startTime > Time.time) return;
         var forceToCenter = (GameState.instance.scorePosition - (Vector2)transform.position).normalized * 6f;
         // Steering is blended into a unit vector, so speed stays at 15 units per second and only
         // the direction curves.
@@ -77,14 +77,14 @@ public class ScoreBall : MonoBehaviour
             if (lastCancel < Time.time - 0.1f)
             {
                 LeanTween.cancel(lastTween);
-                var score = GameState.instance.scoreText.GetComponent<RectTransform>();
+                var scoreTransform = GameState.instance.scoreText.GetComponent<RectTransform>();
                 var scoreLength = GameState.instance.world.Score().ToString().Length;
                 // Longer scores pulse less: 4 digits give 1.2, 11 digits give 1.05, clamped
                 // between them.
                 var scale = Mathf.Clamp(1.2f - (scoreLength - 4) / 7f * 0.15f, 1.05f, 1.2f);
 
-                score.localScale = Vector3.one * scale;
-                lastTween = LeanTween.scale(score, Vector3.one, 0.15f).setEase(LeanTweenType.easeInCirc).id;
+                scoreTransform.localScale = Vector3.one * scale;
+                lastTween = LeanTween.scale(scoreTransform, Vector3.one, 0.15f).setEase(LeanTweenType.easeInCirc).id;
 
                 lastCancel = Time.time;
             }

@@ -26,7 +26,7 @@ public class Spot : MonoBehaviour {
 
     public HashSet<int> colors = new HashSet<int>();
 
-    float lastBbb;
+    float nextTouchAnimationTime;
 
     public bool isActive() {
         return state == SpotState.Active;
@@ -69,7 +69,7 @@ public class Spot : MonoBehaviour {
         if (isAutoSpot) {
             // An auto spot also takes in lower auto balls of the same id modulo 3, e.g. ball 8
             // checks 8, 5 and 2.
-            for (int i = ball.id; i > 0; i -= 3) {
+            for (int i = ball.id; i > 0; i -= GameConstants.colorGroup) {
                 if (GameState.instance.world.BallAuto(i) && CanAttract(i))
                     colors.Add(i);
             }
@@ -114,7 +114,7 @@ public class Spot : MonoBehaviour {
                 return otherBall == ball.id;
             }
             // Full auto spots match any ball whose id has the same remainder modulo 3.
-            return (otherBall % 3) == (ball.id % 3);
+            return (otherBall % GameConstants.colorGroup) == (ball.id % GameConstants.colorGroup);
         }
         return otherBall == this.ball.id;
     }
@@ -148,9 +148,9 @@ public class Spot : MonoBehaviour {
         }
 
         // Throttles the touch animation to once every 0.1 seconds while the finger stays down.
-        if (lastBbb < Time.time)
+        if (nextTouchAnimationTime < Time.time)
         {
-            lastBbb = Time.time + 0.1f;
+            nextTouchAnimationTime = Time.time + 0.1f;
             spotRenderer.Touch();
         }
 
@@ -183,15 +183,15 @@ public class Spot : MonoBehaviour {
 
     public void CatchClosestBall() {
         Ball closestBall = null;
-        float distance = 1000;
+        float closestSqrDistance = 1000;
         foreach (Ball ball in GameState.instance.balls) {
             if (ball.settings.id == this.ball.id && ball.targetSpot == null) {
                 // With hold_one set, only the closest untargeted matching ball is pulled;
                 // otherwise all of them are.
                 if (GameState.instance.world.Settings().hold_one == 1) {
-                    float nd = (ball.transform.position - this.transform.position).sqrMagnitude;
-                    if (distance > nd) {
-                        distance = nd;
+                    float sqrDistance = (ball.transform.position - this.transform.position).sqrMagnitude;
+                    if (closestSqrDistance > sqrDistance) {
+                        closestSqrDistance = sqrDistance;
                         closestBall = ball;
                     }
                 } else {

@@ -91,11 +91,11 @@ public class SpotRendererFirst : MonoBehaviour, ISpotRenderer {
                 if (GameState.instance.world.BallAuto(id) && spot.CanAttract(id)) {
                     len++;
                     var ball = GameState.instance.world.GetBall(id);
-                    Color cobj = ball.Color();
-                    mainSprite.materials[0].SetColor("_Color" + len, cobj);
-                    backgroundSectorsSprite.materials[0].SetColor("_Color" + len, cobj);
+                    Color ballColor = ball.Color();
+                    mainSprite.materials[0].SetColor("_Color" + len, ballColor);
+                    backgroundSectorsSprite.materials[0].SetColor("_Color" + len, ballColor);
                 }
-                id -= 3;
+                id -= GameConstants.colorGroup;
             }
 
             backgroundSectorsSprite.materials[0].SetFloat("_Alpha", 1);
@@ -233,30 +233,30 @@ public class SpotRendererFirst : MonoBehaviour, ISpotRenderer {
     public void Render() {
 
         float desiredSize = 0;
-        float desiredSizeAnimationFrequency = 0.35f;
+        float pulseSize = 0.35f;
         float animationSpeed = 2;
 
-        float desiredSizeFrequency = 5;
+        float pulseSpeed = 5;
 
         if (BoostManager.magneto != null && BoostManager.magneto.Boosted()) {
-            desiredSizeFrequency = 1.5f;
+            pulseSpeed = 1.5f;
         }
 
         if (spot.startHold == 0) {
             // Idle breathing: the size rises and falls by up to 0.35 over a 2 × 0.35 × 5 = 3.5
             // second cycle, faster under magneto.
-            desiredSize = spot.size + Mathf.Abs(desiredSizeAnimationFrequency - (Time.time / desiredSizeFrequency) % (2 * desiredSizeAnimationFrequency));
+            desiredSize = spot.size + Mathf.Abs(pulseSize - (Time.time / pulseSpeed) % (2 * pulseSize));
         } else {
-            float timeSinceLastClick = Time.time - spot.startHold;
+            float timeSinceHoldStart = Time.time - spot.startHold;
 
-            if (timeSinceLastClick < GameState.instance.world.Settings().hold_delay) {
+            if (timeSinceHoldStart < GameState.instance.world.Settings().hold_delay) {
                 animationSpeed = 3;
                 desiredSize = spot.size + 0.3f;
             } else {
                 // Past hold_delay the spot shrinks from size + 1 back to size over 2 seconds while
                 // the speed grows to at most 4.
-                desiredSize = spot.size + 1 - Mathf.Min(1, timeSinceLastClick / 2);
-                animationSpeed = Mathf.Min(4, 2 + timeSinceLastClick);
+                desiredSize = spot.size + 1 - Mathf.Min(1, timeSinceHoldStart / 2);
+                animationSpeed = Mathf.Min(4, 2 + timeSinceHoldStart);
             }
 
         }
@@ -295,7 +295,7 @@ public class SpotRendererFirst : MonoBehaviour, ISpotRenderer {
         // Sound bank layout: 6 clips per color group, grouped by ball id modulo 3, so sounds needs
         // at least 18 entries.
         int index = indexPlayedShort % 6;
-        index += 6 * (spot.ball.id % 3);
+        index += 6 * (spot.ball.id % GameConstants.colorGroup);
         AudioSource source = GetComponent<AudioSource>();
         source.PlayOneShot(sounds[index]);
     }

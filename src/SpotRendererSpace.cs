@@ -73,24 +73,24 @@ public class SpotRendererSpace : MonoBehaviour, ISpotRenderer {
 		lastFlashColor = c;
 
 		int autospotFill = 0;
-		int fullBall = spot.ball.id;
+		int ballId = spot.ball.id;
 		if (spot.isAutoSpot) {
 			var autoSprites = new System.Collections.Generic.List<Sprite>();
 			// Seed 1 keeps planet hashes apart from sports hashes (seed 2) in the shared sprite
 			// cache.
-			ulong hash = 1; // planets
+			ulong hash = SpotRendererTools.HASH_PLANETS;
 			// Walks ball ids in steps of 3 down from this spot's ball, e.g. 8, 5, 2, adding each
 			// one that is auto and attractable.
-			while (fullBall > 0) {
-                if (GameState.instance.world.BallAuto(fullBall) && spot.CanAttract(fullBall)) {
+			while (ballId > 0) {
+                if (GameState.instance.world.BallAuto(ballId) && spot.CanAttract(ballId)) {
 					autospotFill++;
-					autoSprites.Add(GameWorldObjects.instance.getPlanetSprite(fullBall));
+					autoSprites.Add(GameWorldObjects.instance.getPlanetSprite(ballId));
 					// Appends two decimal digits per ball, e.g. balls 8 then 5 give 1*100+8 = 108,
 					// then 10805. Ids of 100 or more would collide, and more than about nine balls
 					// overflow ulong.
-					hash = hash * 100 + (ulong) fullBall;
+					hash = hash * 100 + (ulong) ballId;
 				}
-				fullBall -= 3;
+				ballId -= GameConstants.colorGroup;
 			}
 			// If no ball qualifies, the list is empty and the sprite becomes null.
 			mainSprite.sprite = SpotRendererTools.GenerateAutoSprite(hash, autoSprites);
@@ -141,21 +141,21 @@ public class SpotRendererSpace : MonoBehaviour, ISpotRenderer {
 		// Stops further touches while the burst plays out.
 		GetComponent<Collider2D>().enabled = false;
 
-		float dt1 = 0.2f;
+		float animationDelay = 0.2f;
         float lifeTime = 1f;
         float rewardTime = 0.3f;
 		float killTime = 0.1f;
 
-		LeanTween.alpha(mainSprite.gameObject, 0, lifeTime / 2).setDelay(dt1).setEase(LeanTweenType.easeOutExpo);
-		LeanTween.scale(mainSprite.gameObject, Vector3.one * 3f, dt1 + lifeTime)
+		LeanTween.alpha(mainSprite.gameObject, 0, lifeTime / 2).setDelay(animationDelay).setEase(LeanTweenType.easeOutExpo);
+		LeanTween.scale(mainSprite.gameObject, Vector3.one * 3f, animationDelay + lifeTime)
             .setEase(LeanTweenType.easeOutCubic);
 
 		if (spot.isAutoSpot) {
-			LeanTween.alpha(backgroundAuto1.gameObject, 0, lifeTime / 2).setDelay(dt1).setEase(LeanTweenType.easeOutExpo);
-			LeanTween.alpha(backgroundAuto2.gameObject, 0, lifeTime / 2).setDelay(dt1).setEase(LeanTweenType.easeOutExpo);
-			LeanTween.scale(backgroundAuto1.gameObject, Vector3.one * 5f, dt1 + lifeTime)
+			LeanTween.alpha(backgroundAuto1.gameObject, 0, lifeTime / 2).setDelay(animationDelay).setEase(LeanTweenType.easeOutExpo);
+			LeanTween.alpha(backgroundAuto2.gameObject, 0, lifeTime / 2).setDelay(animationDelay).setEase(LeanTweenType.easeOutExpo);
+			LeanTween.scale(backgroundAuto1.gameObject, Vector3.one * 5f, animationDelay + lifeTime)
                 .setEase(LeanTweenType.easeOutCubic);
-            LeanTween.scale(backgroundAuto2.gameObject, Vector3.one * 5f, dt1 + lifeTime)
+            LeanTween.scale(backgroundAuto2.gameObject, Vector3.one * 5f, animationDelay + lifeTime)
                 .setEase(LeanTweenType.easeOutCubic);
         }
 
@@ -163,7 +163,7 @@ public class SpotRendererSpace : MonoBehaviour, ISpotRenderer {
 			textMesh.text = "+" + UITools.NumberToText(reward);
 			textMesh.color = Color.white;
 			var color = Color.white;
-			LeanTween.value(textMesh.gameObject, 1f, 0, rewardTime).setDelay(dt1 + lifeTime).setOnUpdate((float val) => {
+			LeanTween.value(textMesh.gameObject, 1f, 0, rewardTime).setDelay(animationDelay + lifeTime).setOnUpdate((float val) => {
                 color.a = val;
 				textMesh.color = color;
             }).setOnComplete(() => {
@@ -175,14 +175,14 @@ public class SpotRendererSpace : MonoBehaviour, ISpotRenderer {
 
 		// Destroys after every stage: 0.2 delay, 1.0 life, 0.3 reward fade and 0.1 margin, 1.6 s
 		// in total.
-		LeanTween.delayedCall(dt1 + lifeTime + rewardTime + killTime, () => {
+		LeanTween.delayedCall(animationDelay + lifeTime + rewardTime + killTime, () => {
 			spot.DestroySpot();
 		});
 
 		// Launches 20 pooled score balls from the spot's centre.
 		for (var i = 0; i < 20; i++) {
-			var sball = GameState.instance.scoreBallsPool.GetObject();
-			sball.Run(transform.position, spot.size);
+			var scoreBall = GameState.instance.scoreBallsPool.GetObject();
+			scoreBall.Run(transform.position, spot.size);
 		}
 
 
@@ -220,15 +220,15 @@ public class SpotRendererSpace : MonoBehaviour, ISpotRenderer {
 			// 2*0.35*5 = 3.5 s; the magneto boost shortens it to 1.05 s.
 			targetSize = spot.size + Mathf.Abs(pulseSize - Time.time / pulseSpeed % (2 * pulseSize));
 		} else {
-			var time = Time.time - spot.startHold;
-			if (time < GameState.instance.world.Settings().hold_delay) {
+			var timeSinceHoldStart = Time.time - spot.startHold;
+			if (timeSinceHoldStart < GameState.instance.world.Settings().hold_delay) {
 				moveSpeed = 3.0f;
 				targetSize = spot.size + 0.3f;
 			} else {
 				// After the hold delay the target shrinks from size+1 down to size over 2 s, while
 				// the allowed scale speed rises from 2 to 4 per second.
-				targetSize = (1 + spot.size) - Mathf.Min(1, time / 2);
-				moveSpeed = Mathf.Min(4, 2 + time);
+				targetSize = (1 + spot.size) - Mathf.Min(1, timeSinceHoldStart / 2);
+				moveSpeed = Mathf.Min(4, 2 + timeSinceHoldStart);
 			}
 		}
 		if (spot.isAutoSpot) {
@@ -269,14 +269,14 @@ public class SpotRendererSpace : MonoBehaviour, ISpotRenderer {
 		lastPlayedShort = Time.time;
 		indexPlayedShort++;
 
-		var speed = 8;
-		var cindex = indexPlayedShort % speed;
+		var soundSequenceSize = 8;
+		var clipIndex = indexPlayedShort % soundSequenceSize;
 		// The clip array holds three banks of 8 clips, selected by ball id mod 3; it needs at
 		// least 24 entries.
-		cindex += speed * (spot.ball.id % 3);
+		clipIndex += soundSequenceSize * (spot.ball.id % GameConstants.colorGroup);
 
 		var source = GetComponent<AudioSource>();
-		source.PlayOneShot(sounds[cindex]);
+		source.PlayOneShot(sounds[clipIndex]);
 
 	}
 

@@ -73,22 +73,22 @@ public class SpotRendererSport : MonoBehaviour, ISpotRenderer {
 		lastFlashColor = c;
 
 		int autospotFill = 0;
-		int fullBall = spot.ball.id;
+		int ballId = spot.ball.id;
 		if (spot.isAutoSpot) {
 			var autoSprites = new System.Collections.Generic.List<Sprite>();
 			// Seed 2 separates sports hashes from planet ones in the shared cache.
-			ulong hash = 2; // sports
+			ulong hash = SpotRendererTools.HASH_SPORTS;
 			// Goes through ids in steps of 3 down from this ball, e.g. 7, 4, 1, keeping the auto
 			// and attractable ones.
-			while (fullBall > 0) {
-                if (GameState.instance.world.BallAuto(fullBall) && spot.CanAttract(fullBall)) {
+			while (ballId > 0) {
+                if (GameState.instance.world.BallAuto(ballId) && spot.CanAttract(ballId)) {
 					autospotFill++;
-					autoSprites.Add(GameWorldObjects.instance.getSportsSprite(fullBall));
+					autoSprites.Add(GameWorldObjects.instance.getSportsSprite(ballId));
 					// Two decimal digits per ball: balls 7 then 4 give 2*100+7 = 207, then 20704.
 					// Ids of 100 or more collide.
-					hash = hash * 100 + (ulong) fullBall;
+					hash = hash * 100 + (ulong) ballId;
 				}
-				fullBall -= 3;
+				ballId -= GameConstants.colorGroup;
 			}
 			mainSprite.sprite = SpotRendererTools.GenerateAutoSprite(hash, autoSprites);
 		} else {
@@ -136,21 +136,21 @@ public class SpotRendererSport : MonoBehaviour, ISpotRenderer {
 		// Blocks touches during the burst.
 		GetComponent<Collider2D>().enabled = false;
 
-		float dt1 = 0.2f;
+		float animationDelay = 0.2f;
         float lifeTime = 1f;
         float rewardTime = 0.3f;
 		float killTime = 0.1f;
 
-		LeanTween.alpha(mainSprite.gameObject, 0, lifeTime / 2).setDelay(dt1).setEase(LeanTweenType.easeOutExpo);
-		LeanTween.scale(mainSprite.gameObject, Vector3.one * 3f, dt1 + lifeTime)
+		LeanTween.alpha(mainSprite.gameObject, 0, lifeTime / 2).setDelay(animationDelay).setEase(LeanTweenType.easeOutExpo);
+		LeanTween.scale(mainSprite.gameObject, Vector3.one * 3f, animationDelay + lifeTime)
             .setEase(LeanTweenType.easeOutCubic);
 
 		if (spot.isAutoSpot) {
-			LeanTween.alpha(backgroundAuto1.gameObject, 0, lifeTime / 2).setDelay(dt1).setEase(LeanTweenType.easeOutExpo);
-			LeanTween.alpha(backgroundAuto2.gameObject, 0, lifeTime / 2).setDelay(dt1).setEase(LeanTweenType.easeOutExpo);
-			LeanTween.scale(backgroundAuto1.gameObject, Vector3.one * 5f, dt1 + lifeTime)
+			LeanTween.alpha(backgroundAuto1.gameObject, 0, lifeTime / 2).setDelay(animationDelay).setEase(LeanTweenType.easeOutExpo);
+			LeanTween.alpha(backgroundAuto2.gameObject, 0, lifeTime / 2).setDelay(animationDelay).setEase(LeanTweenType.easeOutExpo);
+			LeanTween.scale(backgroundAuto1.gameObject, Vector3.one * 5f, animationDelay + lifeTime)
                 .setEase(LeanTweenType.easeOutCubic);
-            LeanTween.scale(backgroundAuto2.gameObject, Vector3.one * 5f, dt1 + lifeTime)
+            LeanTween.scale(backgroundAuto2.gameObject, Vector3.one * 5f, animationDelay + lifeTime)
                 .setEase(LeanTweenType.easeOutCubic);
         }
 
@@ -158,7 +158,7 @@ public class SpotRendererSport : MonoBehaviour, ISpotRenderer {
 			textMesh.text = "+" + UITools.NumberToText(reward);
 			textMesh.color = Color.white;
 			var color = Color.white;
-			LeanTween.value(textMesh.gameObject, 1f, 0, rewardTime).setDelay(dt1 + lifeTime).setOnUpdate((float val) => {
+			LeanTween.value(textMesh.gameObject, 1f, 0, rewardTime).setDelay(animationDelay + lifeTime).setOnUpdate((float val) => {
                 color.a = val;
 				textMesh.color = color;
             }).setOnComplete(() => {
@@ -169,13 +169,13 @@ public class SpotRendererSport : MonoBehaviour, ISpotRenderer {
 		}
 
 		// Fires after 0.2+1.0+0.3+0.1 = 1.6 s, once the fades have ended.
-		LeanTween.delayedCall(dt1 + lifeTime + rewardTime + killTime, () => {
+		LeanTween.delayedCall(animationDelay + lifeTime + rewardTime + killTime, () => {
 			spot.DestroySpot();
 		});
 
 		for (var i = 0; i < 20; i++) {
-			var sball = GameState.instance.scoreBallsPool.GetObject();
-			sball.Run(transform.position, spot.size);
+			var scoreBall = GameState.instance.scoreBallsPool.GetObject();
+			scoreBall.Run(transform.position, spot.size);
 		}
 
 
@@ -212,14 +212,14 @@ public class SpotRendererSport : MonoBehaviour, ISpotRenderer {
 			// Triangle pulse of amplitude 0.35; the period is 2*0.35*pulseSpeed seconds.
 			targetSize = spot.size + Mathf.Abs(pulseSize - Time.time / pulseSpeed % (2 * pulseSize));
 		} else {
-			var time = Time.time - spot.startHold;
-			if (time < GameState.instance.world.Settings().hold_delay) {
+			var timeSinceHoldStart = Time.time - spot.startHold;
+			if (timeSinceHoldStart < GameState.instance.world.Settings().hold_delay) {
 				moveSpeed = 3.0f;
 				targetSize = spot.size + 0.3f;
 			} else {
 				// Shrinks from size+1 to size over 2 s of holding, while the speed cap rises to 4.
-				targetSize = (1 + spot.size) - Mathf.Min(1, time / 2);
-				moveSpeed = Mathf.Min(4, 2 + time);
+				targetSize = (1 + spot.size) - Mathf.Min(1, timeSinceHoldStart / 2);
+				moveSpeed = Mathf.Min(4, 2 + timeSinceHoldStart);
 			}
 		}
 		if (spot.isAutoSpot) {
@@ -259,11 +259,11 @@ public class SpotRendererSport : MonoBehaviour, ISpotRenderer {
 
 		// soundSequenceSize must be above zero, and sounds must hold 3*soundSequenceSize clips,
 		// one bank per ball id mod 3.
-		var cindex = indexPlayedShort % soundSequenceSize;
-		cindex += soundSequenceSize * (spot.ball.id % 3);
+		var clipIndex = indexPlayedShort % soundSequenceSize;
+		clipIndex += soundSequenceSize * (spot.ball.id % GameConstants.colorGroup);
 
 		var source = GetComponent<AudioSource>();
-		source.PlayOneShot(sounds[cindex]);
+		source.PlayOneShot(sounds[clipIndex]);
 
 	}
 

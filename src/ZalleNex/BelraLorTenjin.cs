@@ -38,12 +38,12 @@ namespace ZalleNex
 			// Tenjin takes double; Unity IAP gives decimal.
 			double price = decimal.ToDouble (purchaseEventArgs.purchasedProduct.metadata.localizedPrice);
 
-			var gp = MiniJson.JsonDecode (payload) as Dictionary<string, object>;
-			if (gp == null) {
+			var payloadData = MiniJson.JsonDecode (payload) as Dictionary<string, object>;
+			if (payloadData == null) {
 				return;
 			}
-			string json = (string)gp ["json"];
-			string signature = (string)gp ["signature"];
+			string json = (string)payloadData ["json"];
+			string signature = (string)payloadData ["signature"];
 
 			// Reported as one unit via the Android path.
 			CompletedAndroidPurchase (productId, currency, 1, price, json, signature);
