@@ -36,7 +36,7 @@ public class UIAchievementPopup : MonoBehaviour
     /// When showComplete is true, a group whose last ball is exactly the highest owned ball still
     /// counts, so the just-completed group is shown instead of the next one.
     /// </summary>
-    public void Show(bool showСomplete = false)
+    public void Show(bool showComplete = false)
     {
         // Highest primary ball id with level above zero; stays 0 when no ball is owned, which
         // selects the first group.
@@ -57,7 +57,7 @@ public class UIAchievementPopup : MonoBehaviour
         for (int i = 1; i <= GameSettings.instance.boosts.Length; i++)
         {
             int boostBallsSum = GameSettings.instance.GetBoostBallsSum(i);
-            if ((showСomplete && maxBall <= boostBallsSum) || (!showСomplete && maxBall < boostBallsSum))
+            if ((showComplete && maxBall <= boostBallsSum) || (!showComplete && maxBall < boostBallsSum))
             {
                 booster = BoostManager.GetBoosterByID(i);
                 lastBall = GameSettings.instance.GetBoostBallsSum(i);
@@ -106,13 +106,13 @@ public class UIAchievementPopup : MonoBehaviour
             float spacing = 15f;
             // Balls are centred on the panel: 4 balls give a width of 4*90 + 3*15 = 405, so the
             // first sits at -157.5 and the last at 157.5.
-            float totalWidth = ballWidth * (float)ballCount + spacing * (float)(ballCount - 1);
+            float totalWidth = ballWidth * ballCount + spacing * (ballCount - 1);
             for (int j = firstBall; j <= lastBall; j++)
             {
                 GameObject ballObject = UnityEngine.Object.Instantiate<GameObject>(this.ballPrefab, this.panel.GetComponent<RectTransform>());
                 int index = j - firstBall;
-                ballObject.GetComponent<UIAchievementBall>().Init(GameState.instance.worldFirst.GetBall(j), showСomplete && maxBall == j);
-                ballObject.GetComponent<RectTransform>().anchoredPosition = new Vector2((float)index * (ballWidth + spacing) - totalWidth / 2f + ballWidth / 2f, 0f);
+                ballObject.GetComponent<UIAchievementBall>().Init(GameState.instance.worldFirst.GetBall(j), showComplete && maxBall == j);
+                ballObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(index * (ballWidth + spacing) - totalWidth / 2f + ballWidth / 2f, 0f);
             }
             Button button = base.GetComponentInChildren<Button>();
             // The group is complete, so OK stays locked until the booster message is handled.
@@ -132,7 +132,7 @@ public class UIAchievementPopup : MonoBehaviour
                 }).id;
                 // Repeats the booster click pulse every 2s with no end; only the BoostMessage
                 // callback cancels it.
-                int anim1 = LeanTween.delayedCall(2f, delegate ()
+                int animBoosterPulse = LeanTween.delayedCall(2f, delegate ()
                 {
                     this.lastBooster.GetComponent<UIBoosterPanelScript>().ClickAnimation();
                 }).setRepeat(-1).id;
@@ -141,7 +141,7 @@ public class UIAchievementPopup : MonoBehaviour
                 Messages.instance.BoostMessage(delegate
                 {
                     LeanTween.cancel(animFinger);
-                    LeanTween.cancel(anim1);
+                    LeanTween.cancel(animBoosterPulse);
                     LeanTween.cancel(GameState.instance.uiFinger);
                     GameState.instance.uiFinger.SetActive(false);
                     button.interactable = true;

@@ -27,16 +27,16 @@ public class UIBallPanelScript : MonoBehaviour
     private Color colorDisabled = new Color(0.49803922f, 0.49803922f, 0.49803922f);
     private Color colorTextDisabled = GameConstants.uiPlateBackground;
     private Color colorAuto = GameConstants.uiPlateTextFaded;
-    private Color colorWhiteSemi = new Color(1f, 1f, 1f, 0.5f);
-    private Color colorAlpha = new Color(1f, 1f, 1f, 0f);
+    private Color colorWhiteSemi = GameConstants.whiteSemiAlpha;
+    private Color colorAlpha = GameConstants.whiteAlpha;
     private Color colorAutoDisabled = new Color(0.5647059f, 0.5882353f, 0.6156863f);
     /// <summary>
     /// Cached last values let the Refresh*Text methods skip rewriting text when nothing changed;
     /// starting at 0 means a first value of 0 is never written.
     /// </summary>
-    private BigInteger _lastMuliplier = (BigInteger)0;
-    private BigInteger _lastCost = (BigInteger)0;
-    private BigInteger _lastAuto = (BigInteger)0;
+    private BigInteger _lastMuliplier = 0;
+    private BigInteger _lastCost = 0;
+    private BigInteger _lastAuto = 0;
     public bool lockReward;
     public static float showBallAds;
     private bool unlockAnimated;
@@ -193,7 +193,7 @@ public class UIBallPanelScript : MonoBehaviour
         if (!this.lockReward)
         {
             // A multiplier of 1 or less shows no text.
-            if (ball.WaveMultiplier(ballLevel) > (BigInteger)1)
+            if (ball.WaveMultiplier(ballLevel) > 1)
             {
                 this.RefreshMuliplierText(ball.WaveMultiplier(ballLevel));
             }
@@ -248,21 +248,17 @@ public class UIBallPanelScript : MonoBehaviour
         this.uiCost.text = string.Empty;
         this.uiLock.color = Color.white;
         // Assigns the transparent colour to both the cost border and the cost text.
-        Image image = this.uiCostBorder;
-        Text text = this.uiCost;
-        Color color = this.colorAlpha;
-        text.color = (image.color = color);
+        this.uiCost.color = (this.uiCostBorder.color = this.colorAlpha);
     }
 
     private bool CanBuy()
     {
-        int ballLevel = GameState.instance.world.BallLevel(this.ball) + 1;
-        BallSettings ball = GameState.instance.world.GetBall(this.ball, ballLevel);
-        BigInteger cost = ball.Cost(ballLevel);
+        int nextLevel = GameState.instance.world.BallLevel(this.ball) + 1;
+        BallSettings ball = GameState.instance.world.GetBall(this.ball, nextLevel);
+        BigInteger cost = ball.Cost(nextLevel);
         // A ball is buyable only with enough score and, except ball 1, when the previous ball has
         // at least level 1.
-        bool canBuy = cost <= GameState.instance.world.Score() && (this.ball == 1 || GameState.instance.world.BallLevel(this.ball - 1) > 0);
-        return canBuy;
+        return cost <= GameState.instance.world.Score() && (this.ball == 1 || GameState.instance.world.BallLevel(this.ball - 1) > 0);
     }
 
     private bool CanBuyAuto()
@@ -298,8 +294,8 @@ public class UIBallPanelScript : MonoBehaviour
         {
             // Counts from multOld to multNew in 1% steps over 0.4s; multiplying before dividing
             // keeps BigInteger precision, e.g. old 2, new 12 at val 50 gives 7.
-            BigInteger value = multOld + delta * (BigInteger)Mathf.RoundToInt(val) / (BigInteger)100;
-            if (value > (BigInteger)1)
+            BigInteger value = multOld + delta * Mathf.RoundToInt(val) / 100;
+            if (value > 1)
             {
                 this.uiMuliplier.text = UITools.NumberToText2(value);
             }

@@ -70,17 +70,17 @@ public class UIBoosterPanelScript : MonoBehaviour {
 
 		//Init shortcuts        
 		if(GameSettings.instance.settings[0].booster_scheme == 2) {
-			int x = 0;
-			if(booster.settings.code == "booster") x = 0;
-			else if(booster.settings.code == "score") x = 1;
+			int shortcutIndex = 0;
+			if(booster.settings.code == "booster") shortcutIndex = 0;
+			else if(booster.settings.code == "score") shortcutIndex = 1;
 
 			// Each booster owns four consecutive Images in the shortcut bar; the first entry of
-			// the group is skipped, so "score" (x=1) uses indices 5, 6 and 7.
-			shortcutIcon = GameState.instance.uiBoosterShortcuts.GetComponentsInChildren<Image>()[x*4+1];
-			shortcutLock = GameState.instance.uiBoosterShortcuts.GetComponentsInChildren<Image>()[x*4+2];
-			shortcutAds = GameState.instance.uiBoosterShortcuts.GetComponentsInChildren<Image>()[x*4+3].GetComponent<CanvasGroup>();
+			// the group is skipped, so "score" (shortcutIndex=1) uses indices 5, 6 and 7.
+			shortcutIcon = GameState.instance.uiBoosterShortcuts.GetComponentsInChildren<Image>()[shortcutIndex*4+1];
+			shortcutLock = GameState.instance.uiBoosterShortcuts.GetComponentsInChildren<Image>()[shortcutIndex*4+2];
+			shortcutAds = GameState.instance.uiBoosterShortcuts.GetComponentsInChildren<Image>()[shortcutIndex*4+3].GetComponent<CanvasGroup>();
 			shortcutIcon.GetComponent<Button>().onClick.AddListener(Boost);    //The same as banner BUT there is no banner
-			shortcutText = GameState.instance.uiBoosterShortcuts.GetComponentsInChildren<Text>()[x];
+			shortcutText = GameState.instance.uiBoosterShortcuts.GetComponentsInChildren<Text>()[shortcutIndex];
 			
 			// Pulses the ad badge every 3 seconds; the extra delay aligns the first pulse to the
 			// next whole second of Time.time.
@@ -170,7 +170,7 @@ public class UIBoosterPanelScript : MonoBehaviour {
 		} else {
 			uiBoostText.color = uiAds.color = colorAlpha;
 			uiLock.color = Color.white;
-			uiIcon.color = new Color(1,1,1,0.5f);
+			uiIcon.color = GameConstants.whiteSemiAlpha;
 			uiBoostTextBorder.color = colorAlpha;
 			uiBackground.color = GameConstants.uiPlateBackgroundDisabled;
 			uiDuration.color = GameConstants.uiPlateTextFaded;

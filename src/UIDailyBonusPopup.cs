@@ -6,7 +6,7 @@ public class UIDailyBonusPopup : MonoBehaviour {
 
     int day;
 
-    Color disabledColor = new Color(1.0f, 1.0f, 1.0f, 0.5f);
+    Color disabledColor = GameConstants.whiteSemiAlpha;
     Color enabledColor = new Color(248.0f/255.0f, 202.0f/255.0f, 78.0f/255.0f);
 
     void Start () {
@@ -29,14 +29,14 @@ public class UIDailyBonusPopup : MonoBehaviour {
 		// Caption
 		string[] parts = GameSettings.instance.GetMessage("daily_bonus").Split(new char[] { '\n' }, 2);
         if(parts.Length > 0) {
-            string bonus_colors = parts[0];
+            string captionLetters = parts[0];
             BallSettings[] bonus_balls = GameState.instance.world.GetPrimaryBalls();
 
             System.Text.StringBuilder caption = new System.Text.StringBuilder();
             // Each caption character is coloured by the primary ball at the same index; extra
             // characters past the ball count are dropped.
-            for (int i = 0; i < bonus_colors.Length && i < bonus_balls.Length; i++) {
-                caption.AppendFormat("<color=#{0}>{1}</color>", bonus_balls[i].color, bonus_colors[i]);
+            for (int i = 0; i < captionLetters.Length && i < bonus_balls.Length; i++) {
+                caption.AppendFormat("<color=#{0}>{1}</color>", bonus_balls[i].color, captionLetters[i]);
             }
             uiTexts[0].text = caption.ToString();
             if(parts.Length > 1) {
@@ -87,7 +87,7 @@ public class UIDailyBonusPopup : MonoBehaviour {
 	
         int dailyBonus = GameSettings.instance.GetDailyBonus(GameState.instance.storage.dailyBonusLastDay);
         GameWorldManager.AddDailyBonus(dailyBonus);
-        GameState.instance.storage.dailyBonusUpdate = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+        GameState.instance.storage.dailyBonusUpdate = System.DateTime.Now.ToString(GameConstants.timeFormat);
         GameState.instance.storage.notificationWaitStart = false;
 		GameEvent.DefaultCommit("dailybonus_collect", string.Empty);
         DailyBonusAnimation(dailyBonus);

@@ -64,7 +64,6 @@ public class UIDailyWord : MonoBehaviour {
         int last = GameState.instance.dailyWord.lastOpenedLetter;
         RectTransform letter = letters[last].GetComponentInChildren<RectTransform>();
         // Returns a world-space point 110 units below the last opened letter.
-        Vector2 point = letter.TransformPoint(0,-110,0);
-        return point;
+        return letter.TransformPoint(0,-110,0);
 	}
 }

@@ -63,8 +63,8 @@ private IEnumerator<WaitForSeconds> UpdateTime() {
 	while(true) {
 	// Time left until the next local midnight; the new TimeSpan drops whole days and sub-second
 	// parts, so 23:59:59.7 left shows as "23:59:59".
-	var t = DateTime.Now.Date.AddDays(1).Subtract(DateTime.Now);
-				var timeLeft = new TimeSpan(t.Hours,t.Minutes,t.Seconds);
+	var untilMidnight = DateTime.Now.Date.AddDays(1).Subtract(DateTime.Now);
+				var timeLeft = new TimeSpan(untilMidnight.Hours,untilMidnight.Minutes,untilMidnight.Seconds);
         			textTimer.GetComponent<Text>().text = timeLeft.ToString();
 				// Checked after the text update, so the coroutine ends at the first tick once the
 				// popup is closed and the static flag is cleared.

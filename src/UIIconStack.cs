@@ -7,7 +7,7 @@ public class UIIconStack : MonoBehaviour {
 
 	private List<Sprite> sprites = new List<Sprite>();
 	private Color colorEnabled = Color.white;
-	private Color colorAlpha = new Color(1, 1, 1, 0);
+	private Color colorAlpha = GameConstants.whiteAlpha;
 
 	private void Awake() {
 		instance = this;

@@ -20,7 +20,7 @@ public class UILevelBonusPopup : MonoBehaviour {
 
 	private LevelSettings levelConfig;
 
-	private Color fadeBgColor = new Color(41/255f, 42/255f, 43/255f, 0f);
+	private Color fadeBgColor = GameConstants.backgroundColorAlpha;
 	private float skipButtonDelay;
 	private bool collectCoinsClicked;
 	private bool collectClicked;
@@ -43,11 +43,11 @@ public class UILevelBonusPopup : MonoBehaviour {
 		textAmount.GetComponent<Text>().text = UITools.NumberToText(levelConfig.Bonus());
 		textReward.GetComponent<Text>().text = GameSettings.instance.GetMessage("level_bonus_reward");
 
-		// Range with int bounds excludes the maximum, so r is 1 or 2 and sprite pairs 2-3 or 4-5
-		// are used; pair 0-1 is never picked.
-		int r = UnityEngine.Random.Range(1, 3);
-		chestTop.GetComponent<Image>().sprite = chestSprites[r * 2];
-		chestBottom.GetComponent<Image>().sprite = chestSprites[r * 2 + 1];
+		// Range with int bounds excludes the maximum, so chestPair is 1 or 2 and sprite pairs 2-3 or
+		// 4-5 are used; pair 0-1 is never picked.
+		int chestPair = UnityEngine.Random.Range(1, 3);
+		chestTop.GetComponent<Image>().sprite = chestSprites[chestPair * 2];
+		chestBottom.GetComponent<Image>().sprite = chestSprites[chestPair * 2 + 1];
 
 		if (GameState.instance.storage.noAdsEnabled || GameSettings.instance.ads_settings.offline_collectx2_ads == "none") {
 			ShowAdsIcon(false);
@@ -128,7 +128,7 @@ public class UILevelBonusPopup : MonoBehaviour {
 			return; 
 		}
 		collectCoinsClicked = true;
-		float delayHide = 2.5f * 1f;
+		float delayHide = 2.5f;
 
 		prizeParticles.transform.localPosition = new Vector2(0, -54f);
 		prizeParticles.Play();

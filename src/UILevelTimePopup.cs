@@ -5,14 +5,14 @@ public class UILevelTimePopup : MonoBehaviour {
 	public static bool showed = false;
 	private LevelSettings levelConfig;
 
-	private Color fadeBgColor = new Color(41/255f, 42/255f, 43/255f, 0f);
-	private Text text1;
-	private Text text2;
+	private Color fadeBgColor = GameConstants.backgroundColorAlpha;
+	private Text textMessage;
+	private Text textSeconds;
 	private Text textBottom;
 	private bool replay;
 	void Awake() {
-		text1 = GetComponentsInChildren<Text>()[0];
-		text2 = GetComponentsInChildren<Text>()[1];
+		textMessage = GetComponentsInChildren<Text>()[0];
+		textSeconds = GetComponentsInChildren<Text>()[1];
 		textBottom = GetComponentsInChildren<Text>()[2];
 	}
 
@@ -26,8 +26,8 @@ public class UILevelTimePopup : MonoBehaviour {
 	/// Stops the ping-pong tween on the bottom text left over from an earlier showing.
 	/// </summary>
 	private void Reset() {
-		text1.text = string.Empty;
-		text2.text = string.Empty;
+		textMessage.text = string.Empty;
+		textSeconds.text = string.Empty;
 		textBottom.text = string.Empty;
 		LeanTween.cancel(textBottom.gameObject);
 	}
@@ -41,20 +41,20 @@ public class UILevelTimePopup : MonoBehaviour {
 		FadeBg();
 
 		textBottom.text = GameSettings.instance.GetMessage("level_time_start_tap");
-		text1.text = GameSettings.instance.GetMessage("level_time_start_text");
-		text2.text = seconds + " sec";
+		textMessage.text = GameSettings.instance.GetMessage("level_time_start_text");
+		textSeconds.text = seconds + " sec";
 
 		// Texts start transparent and fade in; the bottom prompt starts pulsing one second later.
-		text1.color = text2.color = textBottom.color = GameConstants.whiteAlpha;
+		textMessage.color = textSeconds.color = textBottom.color = GameConstants.whiteAlpha;
 
 		FadeBg();
 
-		float d1 = 0f;
-		float d3 = 1f;
+		float textDelay = 0f;
+		float promptDelay = 1f;
 
-		LeanTween.textAlpha(text1.rectTransform, 1f, 0.7f).setDelay(d1);
-		LeanTween.textAlpha(text2.rectTransform, 1f, 0.7f).setDelay(d1);
-		LeanTween.textAlpha(textBottom.rectTransform, 1f, 0.7f).setDelay(d1 + d3).setLoopPingPong().setEase(LeanTweenType.easeOutQuart);
+		LeanTween.textAlpha(textMessage.rectTransform, 1f, 0.7f).setDelay(textDelay);
+		LeanTween.textAlpha(textSeconds.rectTransform, 1f, 0.7f).setDelay(textDelay);
+		LeanTween.textAlpha(textBottom.rectTransform, 1f, 0.7f).setDelay(textDelay + promptDelay).setLoopPingPong().setEase(LeanTweenType.easeOutQuart);
 	}
 
 	public void ShowFail() {
@@ -69,10 +69,10 @@ public class UILevelTimePopup : MonoBehaviour {
 		textBottom.color = GameConstants.whiteAlpha;
 
 		FadeBg();
-		float d = 2f;
+		float promptDelay = 2f;
 		// The fail prompt pulses after 2 s, at the same time the fail ad is requested.
-		LeanTween.textAlpha(textBottom.rectTransform, 1f, 0.7f).setDelay(d).setLoopPingPong().setEase(LeanTweenType.easeOutQuart);
-		LeanTween.delayedCall(textBottom.gameObject, d, () => {
+		LeanTween.textAlpha(textBottom.rectTransform, 1f, 0.7f).setDelay(promptDelay).setLoopPingPong().setEase(LeanTweenType.easeOutQuart);
+		LeanTween.delayedCall(textBottom.gameObject, promptDelay, () => {
 			AdsManager.Show(GameSettings.instance.ads_settings.level_fail, "level_fail", () => {});
 		});
 	}

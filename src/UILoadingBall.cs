@@ -15,7 +15,7 @@ public class UILoadingBall : MonoBehaviour {
 	private const float size = 250f;
 	private bool switched = false;
 
-	private float prevT = 0;
+	private float prevOffset = 0;
 
 	private int world = -1;
 
@@ -39,25 +39,25 @@ public class UILoadingBall : MonoBehaviour {
 	void Update () {
 		// move	
 		float t = (Time.time + delay) % 1f;
-		float t2 = Mathf.Abs(1 - Time.time % 2f);
-		// Sqrt of a square is just the absolute value, so t2 is unchanged.
-		t2 = Mathf.Sqrt(t2 * t2);
+		float offset = Mathf.Abs(1 - Time.time % 2f);
+		// Sqrt of a square is just the absolute value, so offset is unchanged.
+		offset = Mathf.Sqrt(offset * offset);
 
 		rtMain.localEulerAngles = new Vector3(0f, 0f, t * 360f);
-		rtImage.anchoredPosition = new Vector2(size * t2, 0f);
+		rtImage.anchoredPosition = new Vector2(size * offset, 0f);
 
-		// Switches the sprite once each time t2 starts rising again, i.e. when the ball is back at
-		// the centre.
-		if (t2 > prevT && !switched) {
+		// Switches the sprite once each time offset starts rising again, i.e. when the ball is back
+		// at the centre.
+		if (offset > prevOffset && !switched) {
 			switched = true;
 			SwitchImage();
 		}
 
-		if (t2 < prevT && switched) {
+		if (offset < prevOffset && switched) {
 			switched = false;
 		}
 
-		prevT = t2;
+		prevOffset = offset;
 	}
 
 	private void SwitchImage() {
